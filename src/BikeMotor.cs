@@ -630,7 +630,7 @@ public class BikeMotor : MonoBehaviour {
     /// </summary>
     public void Freeze()
     {
-        if(InGameController.Instance.gameState == GameState.Started)
+        if(InGameController.Instance.gameState == InGameController.GameState.Game)
         {
             if (InGameController.Instance.freezed)
             {

@@ -17,6 +17,7 @@ public class BikeTricksController : MonoBehaviour {
     private Coroutine wheelieCoroutine;
     private Coroutine stoppieCoroutine;
     private Coroutine flipsCoroutine;
+    private Coroutine airtimeCoroutine;
 
     public float wheelieEnterTime = 0.3f;
     public float wheelieExitTime = 0.2f;
@@ -256,9 +257,9 @@ public class BikeTricksController : MonoBehaviour {
 
     private void ToggleTricksMonitoring() {
         // Only toggle tricks if a run is active
-        if (InGameController.Instance.gameState == InGameController.GameState.Active) {
-            // Stopping discards each monitor's local timers and counts; unfreezing restarts all
-            // three from zero. This is the only place in this class that starts them.
+        if (InGameController.Instance.gameState == InGameController.GameState.Game) {
+            // Stopping discards each monitor's local timers and counts; unfreezing restarts them
+            // from zero. This is the only place in this class that starts them.
             if (InGameController.Instance.freezed) {
                 if (wheelieCoroutine != null)
                     StopCoroutine(wheelieCoroutine);
@@ -266,11 +267,14 @@ public class BikeTricksController : MonoBehaviour {
                     StopCoroutine(stoppieCoroutine);
                 if (flipsCoroutine != null)
                     StopCoroutine(flipsCoroutine);
+                if (airtimeCoroutine != null)
+                    StopCoroutine(airtimeCoroutine);
             }
             else {
                 wheelieCoroutine = StartCoroutine(Wheelie());
                 stoppieCoroutine = StartCoroutine(Stoppie());
                 flipsCoroutine = StartCoroutine(Flips());
+                airtimeCoroutine = StartCoroutine(Frontflip());
             }
         }
     }
@@ -281,6 +285,7 @@ public class BikeTricksController : MonoBehaviour {
             StopCoroutine(wheelieCoroutine);
             StopCoroutine(stoppieCoroutine);
             StopCoroutine(flipsCoroutine);
+            StopCoroutine(airtimeCoroutine);
             // Finish pop up messages and the trick breaks
             InGameController.Instance.TrickBreakMessage();
         }

@@ -296,8 +296,8 @@ public class CameraFollow : MonoBehaviour {
 
 	public void SetStartPosition() {
 		
-		// Resets only in the Menu state.
-		if (InGameController.Instance.gameState == GameState.Menu) {
+		// Resets only in the Game state.
+		if (InGameController.Instance.gameState == InGameController.GameState.Game) {
 
 			if (zoomCoroutine != null) {
 				StopCoroutine(zoomCoroutine);

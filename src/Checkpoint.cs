@@ -70,8 +70,8 @@ public class Checkpoint : MonoBehaviour {
             if (InGameController.Instance.gameState == InGameController.GameState.Editor) {
                 triggerMesh.enabled = true;
             }
-            else if (InGameController.Instance.gameState == InGameController.GameState.Active) {
-                // States other than Editor and Active leave the mesh as it is.
+            else if (InGameController.Instance.gameState == InGameController.GameState.Game) {
+                // States other than Editor and Game leave the mesh as it is.
                 triggerMesh.enabled = false;
             }
         }

@@ -48,13 +48,13 @@ public class DestroyInTime : MonoBehaviour {
         if (!this.enabled)
             return;
 
-        EventManager.StartListening("ResetLevel", DestroyEmmediately);
+        EventManager.StartListening("RebuildLevel", DestroyEmmediately);
         EventManager.StartListening("Freeze", Freeze);
         EventManager.StartListening("Unfreeze", Unfreeze);
     }
     private void OnDisable()
     {
-        EventManager.StopListening("ResetLevel", DestroyEmmediately);
+        EventManager.StopListening("RebuildLevel", DestroyEmmediately);
         EventManager.StopListening("Freeze", Freeze);
         EventManager.StopListening("Unfreeze", Unfreeze); 
     }

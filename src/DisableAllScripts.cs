@@ -32,9 +32,8 @@ public class DisableAllScripts : MonoBehaviour {
                 }
                 for (int i = 0; i < excludeNamespaces.Length; i++)
                 {
-                    // Also compared against the full type name, so an entry matches one exact type
-                    // and not a whole namespace.
-                    if (m.GetType().ToString() == excludeNamespaces[i])
+                    // Compared against the type's namespace, so an entry excludes every script in it.
+                    if (m.GetType().Namespace == excludeNamespaces[i])
                     {
                         exclude = true;
                     }

@@ -68,7 +68,7 @@ public class Finish : MonoBehaviour {
             if (InGameController.Instance.gameState == InGameController.GameState.Editor) {
                 triggerMesh.enabled = true;
             }
-            else if (InGameController.Instance.gameState == InGameController.GameState.Active) {
+            else if (InGameController.Instance.gameState == InGameController.GameState.Game) {
                 // Other states leave the mesh unchanged.
                 triggerMesh.enabled = false;
             }

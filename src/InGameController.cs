@@ -375,6 +375,7 @@ public class InGameController : MonoBehaviour
         freezed = true;
         Timer.Instance.StopTimer();
         EventManager.TriggerEvent("ToggleGravity");
+        EventManager.TriggerEvent("Freeze");
     }
 
     public void Unfreeze()
@@ -383,6 +384,7 @@ public class InGameController : MonoBehaviour
         freezed = false; 
         Timer.Instance.StartTimer();
         EventManager.TriggerEvent("ToggleGravity");
+        EventManager.TriggerEvent("Unfreeze");
     }
 
     //called after finish
@@ -790,6 +792,7 @@ public class InGameController : MonoBehaviour
         // the one read when deciding whether the next level is unlocked.
         string key = nextLevelName.Remove(nextLevelName.Length - 2);
         PlayerPrefs.SetInt(key + "Lock", 1);
+        SetUpNextButton();
         StarsScore.Instance.AnimateUpdate();
         SoundManager.Instance.PlaySfx("UI Purchase");
     }

@@ -135,8 +135,8 @@ public class Level : MonoBehaviour
     {
         GetLevelLocation();
 
-        // The field is overwritten only when it already holds text; an empty field is left empty.
-        if (levelNameInputField != null && !string.IsNullOrEmpty(levelNameInputField.text))
+        // The editor's name field shows the level's name.
+        if (levelNameInputField != null)
         {
             levelNameInputField.text = GetLevelName();
         }

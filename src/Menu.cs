@@ -940,7 +940,6 @@ public class Menu : MonoBehaviour
 			selectStarImage.SetActive (false);
 			selectCost.SetActive (false);
 			selectText.SetActive (true);
-			selected = true;
 		} else
 		{
 			selectStarImage.SetActive (true);
@@ -951,8 +950,7 @@ public class Menu : MonoBehaviour
 		if (selected) {
 			selectText.SetActive (false);
 			selectedText.SetActive (true);
-			// Any owned item counts as selected here, so browsing onto an owned item runs
-			// ItemSelect, which saves it as the current choice in PlayerPrefs at once.
+			// Only the saved choice counts as selected; ItemSelect saves it again.
 			ItemSelect ();
 		}
 		else {
@@ -1291,6 +1289,7 @@ public class Menu : MonoBehaviour
 	public void ToogleHand ()
 	{
 		Debug.Log ("Toggle Right/Left Hand");
+		PlayerPrefs.SetInt ("LeftOrRight", 1 - PlayerPrefs.GetInt ("LeftOrRight"));
 		SoundManager.Instance.PlaySfx ("UI Click Toggle", 1f, 1f, 0f, false);
 	}
 

@@ -1,0 +1,110 @@
+using System;
+using System.Globalization;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Example
+{
+    /// <summary>
+    /// The start: registers the scenes, loads scene 0 and runs frames, reading typed commands that
+    /// play the host's part (UI events, time, keys, physics contacts, the screen).
+    /// </summary>
+    public static class Program
+    {
+        public static void Main()
+        {
+            string url = Environment.GetEnvironmentVariable("LEVELS_URL");
+            if (!string.IsNullOrEmpty(url)) LevelFileManager.url = url.EndsWith("/") ? url : url + "/";
+            Scenes.Boot();
+            Engine.Run(1f);
+            string line;
+            while ((line = Console.ReadLine()) != null && line.Trim() != "quit")
+            {
+                try { Run(line); }
+                catch (Exception e) { Console.WriteLine("! " + e.Message); }
+            }
+        }
+
+        /// <summary>Runs one typed command, then a frame.</summary>
+        public static void Run(string line)
+        {
+            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 0 || words[0].StartsWith("#")) return;
+            switch (words[0])
+            {
+                case "wait":
+                    Engine.Run(float.Parse(words[1], CultureInfo.InvariantCulture));
+                    return;
+                case "key":
+                    Engine.PressKey((KeyCode)Enum.Parse(typeof(KeyCode), words[1]));
+                    break;
+                case "touch":
+                    PhysicsHost.TriggerEnter(Collider(words[1]), Collider(words[2]));
+                    PhysicsHost.TriggerStay(Collider(words[1]), Collider(words[2]));
+                    break;
+                case "hit":
+                    Collider self = Collider(words[1]);
+                    float impulse = float.Parse(words[2], CultureInfo.InvariantCulture);
+                    Collider other = words.Length > 3 ? Collider(words[3]) : null;
+                    PhysicsHost.CollisionEnter(self, other, Vector3.up * impulse, Vector3.up, self.transform.position);
+                    break;
+                case "ground":
+                    Collider wheel = Collider(words[1]);
+                    Collider ground = Ground();
+                    if (words[2] == "on") PhysicsHost.CollisionStay(wheel, ground, Vector3.zero, Vector3.up, wheel.transform.position);
+                    else PhysicsHost.CollisionExit(wheel, ground);
+                    break;
+                case "show":
+                    Console.WriteLine(Show(Find(words[1])));
+                    return;
+                default:
+                    GameObject target = Find(words[0]);
+                    object arg = words.Length > 2 ? Argument(string.Join(" ", words.Skip(2))) : null;
+                    target.SendMessage(words[1], arg);
+                    break;
+            }
+            Engine.Frame();
+        }
+
+        /// <summary>An object by path from a root object, inactive ones included.</summary>
+        public static GameObject Find(string path)
+        {
+            string[] parts = path.Split('/', 2);
+            foreach (GameObject root in Engine.Objects.Where(o => o.transform.parent == null && o.name == parts[0]))
+            {
+                Transform found = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
+                if (found != null) return found.gameObject;
+            }
+            throw new ArgumentException("no object " + path);
+        }
+
+        static Collider Collider(string path) => Find(path).GetComponent<Collider>();
+
+        /// <summary>The ground of the level's active location, or of whatever has a collider on layer 0.</summary>
+        static Collider Ground() =>
+            Engine.Objects.Where(o => o.activeInHierarchy && o.name == "Ground").Select(o => o.GetComponent<Collider>()).First(c => c != null);
+
+        static object Argument(string text)
+        {
+            if (text.StartsWith("@")) return Find(text.Substring(1));
+            if (int.TryParse(text, NumberStyles.Integer, CultureInfo.InvariantCulture, out int i)) return i;
+            if (float.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out float f)) return f;
+            if (bool.TryParse(text, out bool b)) return b;
+            return text;
+        }
+
+        /// <summary>What the screen shows of an object: active state, text, colour, animator states.</summary>
+        public static string Show(GameObject go)
+        {
+            string s = go.name + (go.activeInHierarchy ? " active" : " inactive");
+            if (go.GetComponent<Text>() is Text text) s += " text=\"" + text.text + "\"" + (text.enabled ? "" : " (hidden)");
+            if (go.GetComponent<Image>() is Image image) s += " color=" + image.color + (image.enabled ? "" : " (hidden)");
+            if (go.GetComponent<Animator>() is Animator animator)
+                for (int layer = 0; layer < 2; layer++)
+                    if (animator.CurrentStateName(layer) != null) s += " layer" + layer + "=\"" + animator.CurrentStateName(layer) + "\"";
+            return s;
+        }
+    }
+}

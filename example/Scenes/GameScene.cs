@@ -1,0 +1,7 @@
+namespace Example
+{
+    public static class GameScene
+    {
+        public static void Build(bool editor) { }
+    }
+}
