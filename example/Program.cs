@@ -47,7 +47,7 @@ namespace Example
                 case "hit":
                     Collider self = Collider(words[1]);
                     float impulse = float.Parse(words[2], CultureInfo.InvariantCulture);
-                    Collider other = words.Length > 3 ? Collider(words[3]) : null;
+                    Collider other = words.Length > 3 ? Collider(words[3]) : Ground();
                     PhysicsHost.CollisionEnter(self, other, Vector3.up * impulse, Vector3.up, self.transform.position);
                     break;
                 case "ground":

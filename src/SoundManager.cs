@@ -27,7 +27,8 @@ public class SoundManager : MonoBehaviour
 
 	void Start ()
 	{
-		ApplyVolumes ();
+		ApplyVolume ("Sfx");
+		ApplyVolume ("Music");
 	}
 
 	AudioClip GetClip (string name)
@@ -49,7 +50,8 @@ public class SoundManager : MonoBehaviour
 		foreach (AudioSource s in sources)
 			if (s.clip == clip && (!allowOverlap || !s.isPlaying))
 				return s;
-		AudioSource source = new GameObject (clip.name).AddComponent<AudioSource> ();
+		// Not named after the clip: GameObject.Find ("Finish") must find the level's finish.
+		AudioSource source = new GameObject ("Sfx " + clip.name).AddComponent<AudioSource> ();
 		source.clip = clip;
 		source.playOnAwake = false;
 		source.outputAudioMixerGroup = sfxGroup;
@@ -129,19 +131,25 @@ public class SoundManager : MonoBehaviour
 
 	public void ToggleSfxVolume ()
 	{
-		PlayerPrefs.SetInt ("SfxOn", PlayerPrefs.GetInt ("SfxOn", 1) == 1 ? 0 : 1);
-		ApplyVolumes ();
+		Toggle ("Sfx");
 	}
 
 	public void ToggleMusicVolume ()
 	{
-		PlayerPrefs.SetInt ("MusicOn", PlayerPrefs.GetInt ("MusicOn", 1) == 1 ? 0 : 1);
-		ApplyVolumes ();
+		Toggle ("Music");
 	}
 
-	void ApplyVolumes ()
+	// Flips what the mixer plays now, so a reset of PlayerPrefs does not invert the switch.
+	void Toggle (string sound)
 	{
-		mixer.SetFloat ("SfxVolume", PlayerPrefs.GetInt ("SfxOn", 1) == 1 ? 0f : -80f);
-		mixer.SetFloat ("MusicVolume", PlayerPrefs.GetInt ("MusicOn", 1) == 1 ? 0f : -80f);
+		float volume;
+		mixer.GetFloat (sound + "Volume", out volume);
+		PlayerPrefs.SetInt (sound + "On", volume < 0f ? 1 : 0);
+		ApplyVolume (sound);
+	}
+
+	void ApplyVolume (string sound)
+	{
+		mixer.SetFloat (sound + "Volume", PlayerPrefs.GetInt (sound + "On", 1) == 1 ? 0f : -80f);
 	}
 }

@@ -32,7 +32,7 @@ namespace Example
             camTarget.bikeFrame = frame.transform;
             camTarget.character = character.transform;
 
-            Wheel front = Wheel("WheelFront", "WheelFrontMesh", bike, 0.7f, true);
+            Wheel("WheelFront", "WheelFrontMesh", bike, 0.7f, true);
             Wheel back = Wheel("WheelBackPhysical", "WheelBackMesh", bike, -0.7f, false);
             back.GetComponent<SphereCollider>().sharedMaterial = new PhysicMaterial("Tyre");
             Build.Add<ParticleSystem>("SmokeParticles", back.transform);

@@ -20,7 +20,7 @@ namespace Example
             B.Add<EventManager>("EventManager");
             Menu menu = B.Add<Menu>("Menu");
 
-            GameObject cam = B.Obj("Main Camera", null, typeof(Camera), typeof(Animator), typeof(SetupRT));
+            GameObject cam = B.Obj("MainCamera", null, typeof(Camera), typeof(Animator), typeof(SetupRT));
             cam.tag = "MainCamera";
             cam.GetComponent<SetupRT>().blurMaterial = B.Material("Blur");
             menu.camAnimator = cam.GetComponent<Animator>();
@@ -102,7 +102,7 @@ namespace Example
             menu.helmetMaterial = B.Material("Helmet");
             menu.upBodyMaterial = B.Material("UpBody");
             menu.lowBodyMaterial = B.Material("LowBody");
-            Menu.IKPositions ik = menu.ikPositions;
+            Menu.IKPositions ik = menu.ikPositions = new Menu.IKPositions();
 
             for (int i = 0; i < bikeCosts.Length; i++)
             {

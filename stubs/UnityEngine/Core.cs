@@ -194,13 +194,15 @@ namespace UnityEngine
         public bool enabled
         {
             get => enabledFlag;
-            set
-            {
-                if (enabledFlag == value) return;
-                enabledFlag = value;
-                if (this is MonoBehaviour mb && gameObject != null && gameObject.Live && gameObject.activeInHierarchy)
-                    Engine.EnabledChanged(mb, value);
-            }
+            set => SetEnabled(value);
+        }
+
+        internal virtual void SetEnabled(bool value)
+        {
+            if (enabledFlag == value) return;
+            enabledFlag = value;
+            if (this is MonoBehaviour mb && gameObject != null && gameObject.Live && gameObject.activeInHierarchy)
+                Engine.EnabledChanged(mb, value);
         }
 
         public bool isActiveAndEnabled => enabled && gameObject.activeInHierarchy;

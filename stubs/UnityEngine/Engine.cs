@@ -78,8 +78,9 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<Object> pendingDestroy = new List<Object>();
-        static readonly List<MonoBehaviour> deferred = new List<MonoBehaviour>();
-        static int deferDepth;
+        /// <summary>Behaviours waiting to wake, one list per scene load or Instantiate in progress:
+        /// each wakes its own objects when it ends, as the engine does.</summary>
+        static readonly Stack<List<MonoBehaviour>> deferred = new Stack<List<MonoBehaviour>>();
         static float fixedAccumulator;
         internal static Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
 
@@ -141,6 +142,7 @@ namespace UnityEngine
             coroutines.Clear();
             pendingDestroy.Clear();
             deferred.Clear();
+            Exceptions.Clear();
             SceneManager.ResetScenes();
             Time.time = Time.unscaledTime = 0f;
             Time.timeScale = 1f;
@@ -148,10 +150,24 @@ namespace UnityEngine
             fixedAccumulator = 0f;
         }
 
+        /// <summary>Exceptions thrown by scripts so far: like the engine, the frame logs each and
+        /// goes on.</summary>
+        public static readonly List<Exception> Exceptions = new List<Exception>();
+
+        static void Log(Exception e)
+        {
+            Exceptions.Add(e);
+            Debug.LogError(e);
+        }
+
         internal static object Invoke(MethodInfo m, object target, object[] args)
         {
             try { return m.Invoke(target, args); }
-            catch (TargetInvocationException e) { throw e.InnerException ?? e; }
+            catch (TargetInvocationException e) when (e.InnerException != null)
+            {
+                Log(e.InnerException);
+                return null;
+            }
         }
 
         internal static IEnumerable<GameObject> LiveObjects() => objects.Where(o => !o.destroyed).ToList();
@@ -176,17 +192,11 @@ namespace UnityEngine
             objects.Add(go);
         }
 
-        internal static void BeginDefer() => deferDepth++;
+        internal static void BeginDefer() => deferred.Push(new List<MonoBehaviour>());
 
         internal static void EndDefer()
         {
-            if (--deferDepth > 0) return;
-            while (deferred.Count > 0)
-            {
-                MonoBehaviour mb = deferred[0];
-                deferred.RemoveAt(0);
-                Activate(mb);
-            }
+            foreach (MonoBehaviour mb in deferred.Pop()) Activate(mb);
         }
 
         internal static void ComponentAdded(Component c)
@@ -197,7 +207,7 @@ namespace UnityEngine
         static void Wake(MonoBehaviour mb)
         {
             if (!behaviours.Contains(mb)) behaviours.Add(mb);
-            if (deferDepth > 0) deferred.Add(mb);
+            if (deferred.Count > 0) deferred.Peek().Add(mb);
             else Activate(mb);
         }
 
@@ -298,7 +308,15 @@ namespace UnityEngine
             while (!c.done)
             {
                 IEnumerator top = c.stack.Peek();
-                if (!top.MoveNext())
+                bool more;
+                try { more = top.MoveNext(); }
+                catch (Exception e)
+                {
+                    Log(e);
+                    StopCoroutines(other => other == c);
+                    return;
+                }
+                if (!more)
                 {
                     c.stack.Pop();
                     if (c.stack.Count == 0)

@@ -59,17 +59,12 @@ namespace UnityEngine
         float clockBefore, clockStart;
         bool counting = true;
 
-        /// <summary>Hides Behaviour.enabled so the clock stops and resumes at once; a change made
-        /// through a Behaviour reference is noticed at the next read.</summary>
-        public new bool enabled
+        /// <summary>The clock stops and resumes with enabled.</summary>
+        internal override void SetEnabled(bool value)
         {
-            get => base.enabled;
-            set
-            {
-                Sync();
-                base.enabled = value;
-                Sync();
-            }
+            Sync();
+            base.SetEnabled(value);
+            Sync();
         }
 
         void Sync()

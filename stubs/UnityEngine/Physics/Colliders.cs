@@ -18,6 +18,16 @@ namespace UnityEngine
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
 
+        /// <summary>Grows the box to hold the point.</summary>
+        public void Encapsulate(Vector3 point)
+        {
+            Vector3 lo = min, hi = max;
+            lo = new Vector3(Mathf.Min(lo.x, point.x), Mathf.Min(lo.y, point.y), Mathf.Min(lo.z, point.z));
+            hi = new Vector3(Mathf.Max(hi.x, point.x), Mathf.Max(hi.y, point.y), Mathf.Max(hi.z, point.z));
+            center = (lo + hi) * 0.5f;
+            extents = (hi - lo) * 0.5f;
+        }
+
         /// <summary>The point of the box closest to the given one (the point itself when inside).</summary>
         public Vector3 ClosestPoint(Vector3 point)
         {

@@ -36,7 +36,7 @@ namespace UnityEngine.UI
 
     public class Image : Graphic { }
 
-    public class Selectable : Behaviour
+    public class Selectable : MonoBehaviour
     {
         public bool interactable { get; set; } = true;
     }
