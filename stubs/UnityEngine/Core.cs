@@ -69,7 +69,7 @@ namespace UnityEngine
         [NonSerialized] internal readonly List<Component> components = new List<Component>();
         [NonSerialized] internal bool activeSelfFlag = true;
         [NonSerialized] internal bool asset;
-        [NonSerialized] internal SceneManagement.Scene scene;
+        public SceneManagement.Scene scene { get; internal set; }
         public int layer;
         public string tag = "Untagged";
 
