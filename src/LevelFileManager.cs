@@ -392,6 +392,12 @@ public class LevelFileManager : MonoBehaviour
 							}
 						}
 					}
+					// An upload answered with an error code is reported to the editor here, since
+					// this branch ends the request before the "upload" case below.
+					if (request == "upload")
+					{
+						LevelEditor.Instance.LevelNotUploaded();
+					}
 					Debug.Log("yield break");
 					yield break;
 				}

@@ -416,6 +416,10 @@ public class UserLevelsList : MonoBehaviour
         {
             if (listNew.Count == 0)
             {
+                // A request that left the list empty (e.g. one answered "not logged in") has
+                // already advanced the page counter, so it starts again from the first page, as a
+                // new search does.
+                newListPage = 1;
                 LevelFileManager.Instance.LevelList(1, string.Empty);
             }
         }
@@ -423,6 +427,7 @@ public class UserLevelsList : MonoBehaviour
         {
             if (listTop.Count == 0)
             {
+                topListPage = 1;
                 LevelFileManager.Instance.LevelList(1, string.Empty);
             }
         }

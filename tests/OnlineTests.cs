@@ -1,0 +1,226 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Text.Json;
+using Example;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class OnlineTests : GameTest
+    {
+        const string Rows = "MainCanvas/UserCreatedPanel/List/Viewport/Content/";
+
+        static UserLevelsList List => Menu.Instance.userLevelsList;
+
+        /// <summary>Another player on the level server stand-in, uploading and voting as the game does.</summary>
+        class OtherPlayer
+        {
+            static readonly HttpClient http = new HttpClient();
+            readonly string sid;
+
+            public OtherPlayer()
+            {
+                JsonElement d = Post("player/register", Form(("device-id", Guid.NewGuid().ToString())));
+                d = Post("player/login", Form(("uid", d.GetProperty("uid").ToString()), ("pass", d.GetProperty("pass").GetString())));
+                sid = d.GetProperty("sid").GetString();
+            }
+
+            /// <summary>Uploads a level whose file is named after it; gives its id.</summary>
+            public int Upload(string name)
+            {
+                var level = (Level.LevelClass)BinarySaver.LoadResources("Levels/Def/default");
+                level.name = name + "-0D";
+                var form = new MultipartFormDataContent { { new StringContent(name), "level-name" }, { new StringContent(name), "save_as" } };
+                form.Add(new ByteArrayContent(BinarySaver.GetBinary(level)), "new-level", "level");
+                return Post("file/upload", form).GetProperty("files")[0].GetProperty("id").GetInt32();
+            }
+
+            public void Vote(int id, int vote) => Post("file/vote", Form(("file_id", id + ""), ("vote", vote + "")));
+
+            public JsonElement Find(string name) =>
+                Post("file/catalog", Form(("search", name))).GetProperty("files").EnumerateArray().Single(f => f.GetProperty("level_name").GetString() == name);
+
+            static FormUrlEncodedContent Form(params (string, string)[] fields) =>
+                new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
+
+            JsonElement Post(string route, HttpContent content)
+            {
+                var request = new HttpRequestMessage(HttpMethod.Post, ServerUrl + route) { Content = content };
+                if (sid != null) request.Headers.Add("Cookie", "session=" + sid);
+                using JsonDocument reply = JsonDocument.Parse(http.Send(request).Content.ReadAsStringAsync().Result);
+                Assert.Equal(0, reply.RootElement.GetProperty("m").GetProperty("e").GetArrayLength());
+                return reply.RootElement.GetProperty("d").Clone();
+            }
+        }
+
+        static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 8);
+
+        /// <summary>The User Created screen; switching tabs asks again for a list the menu's first
+        /// request (before the login) did not get.</summary>
+        static void OpenUserLevels()
+        {
+            Wait(1f);
+            Do("MainCanvas/PlayPanel/UserCreatedButton OnSubmit");
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SortTopButton OnSubmit");
+            Until(() => List.listTop.Count > 0);
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SortNewButton OnSubmit");
+            Until(() => List.listNew.Count > 0);
+        }
+
+        /// <summary>The player scrolls the list to its bottom.</summary>
+        static void ScrollDown()
+        {
+            Find("MainCanvas/UserCreatedPanel/List/Scrollbar Vertical").GetComponent<Scrollbar>().value = 0f;
+            Do("MainCanvas/UserCreatedPanel/List RepositionVisualElements");
+        }
+
+        static void Ride(string command)
+        {
+            Do(command);
+            Until(() => Scene == "Game" && InGameController.Instance != null);
+            Wait(0.5f);
+        }
+
+        static string Row(int row, string text) => Find(Rows + row + "/" + text).GetComponent<Text>().text;
+
+        [Fact]
+        public void J9_NewTopAndSearchListTheSharedLevelsAPageAtATime()
+        {
+            var other = new OtherPlayer();
+            string tag = Tag();
+            int[] ids = Enumerable.Range(0, 12).Select(k => other.Upload(tag + " " + k)).ToArray();
+            other.Vote(ids[3], 5);
+            OpenUserLevels();
+
+            Assert.Equal(10, List.listNew.Count);
+            Assert.Equal(tag + " 11", Row(0, "NameText"));
+            ScrollDown();
+            Until(() => List.listNew.Count > 10);
+            Assert.Equal(tag + " 1", List.listNew[10].levelName);
+            Assert.Equal(tag + " 0", List.listNew[11].levelName);
+
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SortTopButton OnSubmit");
+            Assert.Equal(tag + " 3", Row(0, "NameText"));
+            Assert.Equal("5.0", Row(0, "RatingText"));
+
+            Find("MainCanvas/UserCreatedPanel/TopButtons/SearchField").GetComponent<InputField>().text = tag + " 7";
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SearchButton OnSubmit");
+            Until(() => List.listSearch.Count > 0);
+            Wait(0.5f);
+            Assert.Equal(tag + " 7", Assert.Single(List.listSearch).levelName);
+            Assert.Equal(tag + " 7", Row(0, "NameText"));
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void J9_DownloadStoresAndPlaysTheLevelWhichStaysUnderFavouriteAcrossRestarts()
+        {
+            var other = new OtherPlayer();
+            string name = "Dune " + Tag();
+            int id = other.Upload(name);
+            other.Vote(id, 4);
+            OpenUserLevels();
+            Assert.Equal(name, Row(0, "NameText"));
+
+            Ride("Menu DownloadUserLevel @" + Rows + "0");
+            Assert.True(File.Exists(LevelFileManager.Instance.path + "Download/" + name + "-0D.lvl"));
+            Assert.Equal(name + "-0D", Level.Instance.level.name);
+            Assert.Equal(id, SceneToScene.levelID);
+            Assert.Equal(4f, SceneToScene.levelVote);
+
+            Scenes.Boot(); // the player starts the game again
+            Until(() => Menu.Instance != null && !string.IsNullOrEmpty(LevelFileManager.Instance.dataRecieved.d.sid));
+            SceneToScene.levelID = 0;
+            SceneToScene.levelVote = 0;
+            Do("MainCanvas/PlayPanel/UserCreatedButton OnSubmit");
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SortFavouriteButton OnSubmit");
+            Assert.Equal(name, Row(0, "NameText"));
+            Ride("Menu PlayUserLevel @" + Rows + "0");
+            Assert.Equal(name + "-0D", Level.Instance.level.name);
+            Assert.Equal(id, SceneToScene.levelID);
+            Assert.Equal(4f, SceneToScene.levelVote);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void J16_FinishingASharedLevelKeepsItsBestTimeAndRatingItSendsTheVote()
+        {
+            var other = new OtherPlayer();
+            string name = "Ridge " + Tag();
+            int id = other.Upload(name);
+            other.Vote(id, 2);
+            OpenUserLevels();
+            Ride("Menu DownloadUserLevel @" + Rows + "0");
+
+            Do("InGameController Accelerate");
+            Wait(1.5f);
+            Do("touch Finish Bikes/Bike0/Frame");
+            var saved = (LevelFileManager.d)BinarySaver.Load(LevelFileManager.Instance.path + "player.dat");
+            Assert.Equal(id, saved.loadedUserLevels[0].id);
+            Assert.InRange(saved.loadedUserLevels[0].bestTime, 1.4f, 1.6f);
+
+            InGameController game = InGameController.Instance;
+            Do("InGameCanvas/RatePanel/Rate4 OnSubmit");
+            Assert.False(game.rateButtons[0].enabled);
+            Until(() => game.rateStatus.enabled);
+            Assert.All(game.rateButtons, b => Assert.True(b.enabled));
+            JsonElement file = other.Find(name);
+            Assert.Equal(3.0, file.GetProperty("vote").GetDouble());
+            Assert.Equal(2, file.GetProperty("vote_qty").GetInt32());
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void AStaleSessionLogsInAgainAndTheNextTabSwitchListsPageByPage()
+        {
+            var other = new OtherPlayer();
+            foreach (int k in Enumerable.Range(0, 11)) other.Vote(other.Upload("Stale " + k), 5); // the top 11
+            Wait(1f);
+            Do("MainCanvas/PlayPanel/UserCreatedButton OnSubmit");
+            LevelFileManager.Instance.dataRecieved.d.sid = "stale"; // as after a server restart
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SortTopButton OnSubmit");
+            Until(() => LevelFileManager.Instance.dataRecieved.d.sid != "stale" && !string.IsNullOrEmpty(LevelFileManager.Instance.dataRecieved.d.sid));
+            Wait(0.5f);
+            Assert.Empty(List.listTop);
+
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SortNewButton OnSubmit");
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SortTopButton OnSubmit");
+            Until(() => List.listTop.Count == 10);
+            ScrollDown();
+            Until(() => List.listTop.Count > 10);
+            Assert.Equal("Stale 0", List.listTop[10].levelName);
+            Assert.Empty(Engine.Exceptions);
+        }
+
+        [Fact]
+        public void J19_TheEditorUploadsTheLevelUnderItsNameAndItComesFirstInNew()
+        {
+            string name = "Up" + Tag();
+            Do("MainCanvas/HomePanel/EditorButton OnSubmit");
+            Do("MainCanvas/EditorPanel/List/Viewport/Content/AddLevelButton OnSubmit");
+            Until(() => Scene == "Editor" && Level.Instance != null);
+            Wait(0.2f);
+            Text status = Find("EditorCanvas/UploadStatus").GetComponent<Text>();
+
+            Do("EditorCanvas/Buttons/Upload OnSubmit"); // not named yet: the server answers error 1
+            Until(() => status.text != "");
+            Assert.Equal("Upload failed", status.text);
+
+            Find("EditorCanvas/EditorPanel/LevelNameInputField").GetComponent<InputField>().text = name;
+            Do("EditorCanvas/Buttons/Rename OnSubmit");
+            Do("EditorCanvas/Buttons/Upload OnSubmit");
+            Until(() => status.text == "Level uploaded");
+
+            Do("InGameController Quit");
+            Until(() => Scene == "MainMenu" && Menu.Instance != null);
+            OpenUserLevels();
+            Assert.Equal(name, Row(0, "NameText"));
+            Assert.Empty(Engine.Exceptions);
+        }
+    }
+}
