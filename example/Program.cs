@@ -53,8 +53,8 @@ namespace Example
                 case "ground":
                     Collider wheel = Collider(words[1]);
                     Collider ground = Ground();
-                    if (words[2] == "on") PhysicsHost.CollisionStay(wheel, ground, Vector3.zero, Vector3.up, wheel.transform.position);
-                    else PhysicsHost.CollisionExit(wheel, ground);
+                    if (words[2] == "on") PhysicsHost.Rest(wheel, ground, Vector3.up);
+                    else PhysicsHost.Release(wheel, ground);
                     break;
                 case "show":
                     Console.WriteLine(Show(Find(words[1])));
@@ -80,7 +80,7 @@ namespace Example
             throw new ArgumentException("no object " + path);
         }
 
-        static Collider Collider(string path) => Find(path).GetComponent<Collider>();
+        static Collider Collider(string path) => Find(path).GetComponentInChildren<Collider>();
 
         /// <summary>The ground of the level's active location, or of whatever has a collider on layer 0.</summary>
         static Collider Ground() =>

@@ -51,6 +51,7 @@ namespace Example
             BikeMotor motor = bike.gameObject.AddComponent<BikeMotor>();
             motor.bicycle = bicycle;
             motor.engineSound = engineSound;
+            motor.showSkidmarks = true;
             return bike;
         }
 

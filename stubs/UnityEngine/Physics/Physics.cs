@@ -25,6 +25,7 @@ namespace UnityEngine
                 body.transform.position = position;
                 body.transform.rotation = rotation;
             }
+            PhysicsHost.Step();
         }
 
         /// <summary>Sweeps a sphere from origin along direction up to maxDistance and gives the

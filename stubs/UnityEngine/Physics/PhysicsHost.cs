@@ -1,4 +1,6 @@
 // Stand-in of the Unity engine's contact reporting: the messages its physics engine sends when colliders touch, written from the game's calls.
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
     /// <summary>The host's part of the physics engine. No solver finds contacts here, so the host
@@ -19,6 +21,32 @@ namespace UnityEngine
 
         public static void CollisionStay(Collider self, Collider other, Vector3 impulse, Vector3 normal, Vector3 point) =>
             Collide("OnCollisionStay", self, other, impulse, normal, point);
+
+        static readonly List<(Collider self, Collider other, Vector3 normal)> resting = new List<(Collider, Collider, Vector3)>();
+
+        /// <summary>self comes to rest on other: OnCollisionStay at self's position every physics
+        /// step, as the engine reports a lasting contact, until Release.</summary>
+        public static void Rest(Collider self, Collider other, Vector3 normal)
+        {
+            resting.RemoveAll(c => c.self == self && c.other == other);
+            resting.Add((self, other, normal));
+            CollisionStay(self, other, Vector3.zero, normal, self.transform.position);
+        }
+
+        /// <summary>The lasting contact ends: OnCollisionExit.</summary>
+        public static void Release(Collider self, Collider other)
+        {
+            resting.RemoveAll(c => c.self == self && c.other == other);
+            CollisionExit(self, other);
+        }
+
+        /// <summary>Reports the lasting contacts of a physics step.</summary>
+        internal static void Step()
+        {
+            resting.RemoveAll(c => !c.self || !c.other);
+            foreach (var (self, other, normal) in resting.ToArray())
+                CollisionStay(self, other, Vector3.zero, normal, self.transform.position);
+        }
 
         /// <summary>The contact ends: a Collision without contact points to both sides.</summary>
         public static void CollisionExit(Collider self, Collider other)
