@@ -15,8 +15,9 @@ namespace Example
     {
         public static void Main()
         {
-            string url = Environment.GetEnvironmentVariable("LEVELS_URL");
-            if (!string.IsNullOrEmpty(url)) LevelFileManager.url = url.EndsWith("/") ? url : url + "/";
+            // The level server stand-in on this machine; never the address the game names.
+            string url = Environment.GetEnvironmentVariable("LEVELS_URL") ?? "http://127.0.0.1:5170/";
+            LevelFileManager.url = url.EndsWith("/") ? url : url + "/";
             Scenes.Boot();
             Engine.Run(1f);
             string line;

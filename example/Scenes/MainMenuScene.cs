@@ -24,6 +24,9 @@ namespace Example
             cam.tag = "MainCamera";
             cam.GetComponent<SetupRT>().blurMaterial = B.Material("Blur");
             menu.camAnimator = cam.GetComponent<Animator>();
+            // The camera controller's idle states start at a random frame and pick a random variant.
+            menu.camAnimator.AddBehaviour(new RandomStartFrame { paremeter = "StartFrame" });
+            menu.camAnimator.AddBehaviour(new RandomAnimation { paremeter = "Idle", animationsCount = 3 });
 
             Garage(menu);
 

@@ -3,7 +3,6 @@
 // plays and since when. Every state lasts 1 s, so its normalizedTime grows by 1 a second (past 1
 // too, as the engine's does), counted in scaled time while the Animator is enabled.
 using System.Collections.Generic;
-using System.Linq;
 
 namespace UnityEngine
 {
@@ -102,8 +101,6 @@ namespace UnityEngine
             layerStates[layer].AddRange(stateNames);
         }
 
-        public T GetBehaviour<T>() where T : StateMachineBehaviour => behaviours.OfType<T>().FirstOrDefault();
-
         int LayerOf(string stateName, int layer)
         {
             if (layer >= 0) return layer;
@@ -148,9 +145,7 @@ namespace UnityEngine
         public void SetBool(string name, bool value) => bools[name] = value;
         public bool GetBool(string name) => bools.TryGetValue(name, out bool v) && v;
         public void SetInteger(string name, int value) => ints[name] = value;
-        public int GetInteger(string name) => ints.TryGetValue(name, out int v) ? v : 0;
         public void SetFloat(string name, float value) => floats[name] = value;
-        public float GetFloat(string name) => floats.TryGetValue(name, out float v) ? v : 0f;
 
         /// <summary>The base layer's weight is always 1, as in the engine; other layers start at 0.</summary>
         public void SetLayerWeight(int layerIndex, float weight)

@@ -27,7 +27,6 @@ namespace UnityEngine
     {
         public AudioClip clip;
         public bool loop;
-        public bool mute;
         /// <summary>Kept only: the engine plays such a source when it wakes; this stand-in
         /// plays only on Play.</summary>
         public bool playOnAwake = true;
@@ -35,11 +34,9 @@ namespace UnityEngine
         float sourceVolume = 1f, sourcePitch = 1f, blend;
 
         // Play state, not copied by Instantiate (a copy starts silent, as in the engine).
-        [NonSerialized] bool playing, paused;
+        [NonSerialized] bool playing;
         [NonSerialized] float position;   // clip time at `since`
         [NonSerialized] float since;      // unscaled time playback (re)started from `position`
-        [NonSerialized] AudioClip oneShot;
-        [NonSerialized] int oneShots;
 
         public float volume
         {
@@ -81,13 +78,13 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>True while playing, including the wait of PlayDelayed; false when paused or stopped.</summary>
+        /// <summary>True while playing, including the wait of PlayDelayed.</summary>
         public bool isPlaying
         {
             get
             {
                 Rebase();
-                return playing && !paused;
+                return playing;
             }
         }
 
@@ -95,7 +92,7 @@ namespace UnityEngine
         void Rebase()
         {
             float now = Time.unscaledTime;
-            if (!playing || paused || clip == null || now <= since) return;
+            if (!playing || clip == null || now <= since) return;
             float length = clip.length;
             float played = position + (now - since) * sourcePitch;
             since = now;
@@ -108,15 +105,14 @@ namespace UnityEngine
             else position = played;
         }
 
-        /// <summary>Starts the clip: from the start when it was already playing, from where it
-        /// was when paused, from <c>time</c> when stopped.</summary>
+        /// <summary>Starts the clip: from the start when it was already playing, from <c>time</c>
+        /// when stopped.</summary>
         public void Play()
         {
             Rebase();
             if (clip == null) return;
-            if (playing && !paused) position = 0f;
+            if (playing) position = 0f;
             playing = true;
-            paused = false;
             since = Time.unscaledTime;
         }
 
@@ -128,36 +124,9 @@ namespace UnityEngine
 
         public void Stop()
         {
-            playing = paused = false;
+            playing = false;
             position = 0f;
         }
-
-        public void Pause()
-        {
-            Rebase();
-            if (playing) paused = true;
-        }
-
-        public void UnPause()
-        {
-            if (!paused) return;
-            paused = false;
-            since = Time.unscaledTime;
-        }
-
-        /// <summary>Records the clip; it is not mixed into this source's own play state.</summary>
-        public void PlayOneShot(AudioClip clip, float volumeScale = 1f)
-        {
-            if (clip == null) return;
-            oneShot = clip;
-            oneShots++;
-        }
-
-        /// <summary>Host view: the last clip given to PlayOneShot, or null.</summary>
-        public AudioClip lastOneShot => oneShot;
-
-        /// <summary>Host view: how many clips PlayOneShot was given.</summary>
-        public int oneShotCount => oneShots;
     }
 }
 
@@ -177,12 +146,6 @@ namespace UnityEngine.Audio
                 snapshots.Add(new AudioMixerSnapshot { name = n, audioMixer = this });
             current = snapshots.FirstOrDefault();
         }
-
-        /// <summary>Host view: the snapshot last transitioned to (the first one before any).</summary>
-        public AudioMixerSnapshot currentSnapshot => current;
-
-        /// <summary>Host view: the timeToReach of the last TransitionTo.</summary>
-        public float transitionTime => lastTimeToReach;
 
         internal void TransitionedTo(AudioMixerSnapshot snapshot, float timeToReach)
         {

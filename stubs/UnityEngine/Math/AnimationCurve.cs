@@ -25,8 +25,6 @@ namespace UnityEngine
     {
         private Keyframe[] m_Keys;
 
-        public AnimationCurve() : this(new Keyframe[0]) { }
-
         public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
         // A copy of the keys, sorted by time, like the engine's.

@@ -6,8 +6,6 @@ namespace UnityEngine
 {
     public struct Quaternion
     {
-        public const float kEpsilon = 0.000001f;
-
         public float x;
         public float y;
         public float z;
@@ -37,9 +35,6 @@ namespace UnityEngine
         }
 
         public static float Dot(Quaternion a, Quaternion b) => a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
-
-        public static bool operator ==(Quaternion a, Quaternion b) => Dot(a, b) > 1f - kEpsilon;
-        public static bool operator !=(Quaternion a, Quaternion b) => !(a == b);
 
         // Degrees; applied about Z first, then X, then Y (q = qY * qX * qZ).
         public static Quaternion Euler(float x, float y, float z)
@@ -143,7 +138,6 @@ namespace UnityEngine
             return FromMatrix(rx, ux, fx, ry, uy, fy, rz, uz, fz);
         }
 
-        public void SetLookRotation(Vector3 view) { this = LookRotation(view, Vector3.up); }
         public void SetLookRotation(Vector3 view, Vector3 up) { this = LookRotation(view, up); }
 
         // Quaternion of the rotation matrix whose columns are the rotated x, y and z axes.

@@ -14,7 +14,6 @@ namespace UnityEngine
             extents = size * 0.5f;
         }
 
-        public Vector3 size { get => extents * 2f; set => extents = value * 0.5f; }
         public Vector3 min => center - extents;
         public Vector3 max => center + extents;
 
@@ -44,7 +43,6 @@ namespace UnityEngine
         public float staticFriction = 0.6f;
         public float bounciness;
 
-        public PhysicMaterial() { }
         public PhysicMaterial(string name) { this.name = name; }
     }
 
@@ -156,9 +154,5 @@ namespace UnityEngine
         }
     }
 
-    public class MeshCollider : Collider
-    {
-        public bool convex;
-        public Mesh sharedMesh;
-    }
+    public class MeshCollider : Collider { }
 }

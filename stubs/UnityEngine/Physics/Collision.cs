@@ -16,7 +16,6 @@ namespace UnityEngine
         public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
-        public Transform transform => collider != null ? collider.transform : null;
     }
 
     /// <summary>What one side of a contact learns about the other. PhysicsHost makes them.</summary>
@@ -27,7 +26,6 @@ namespace UnityEngine
         /// <summary>The other collider.</summary>
         public Collider collider { get; internal set; }
         public GameObject gameObject => collider != null ? collider.gameObject : null;
-        public Transform transform => collider != null ? collider.transform : null;
         /// <summary>The other collider's attached Rigidbody, or null.</summary>
         public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
         public Vector3 impulse { get; internal set; }

@@ -13,15 +13,12 @@ namespace UnityEngine
     public struct SoftJointLimit
     {
         public float limit;
-        public float bounciness;
-        public float contactDistance;
     }
 
     /// <summary>Joints keep their values; no solver drives the bodies (see Physics.Simulate).</summary>
     public class Joint : Component
     {
         public Rigidbody connectedBody;
-        public Vector3 anchor;
         public Vector3 connectedAnchor;
         public Vector3 axis = Vector3.right;
     }

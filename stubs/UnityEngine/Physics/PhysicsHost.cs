@@ -12,7 +12,6 @@ namespace UnityEngine
     {
         public static void TriggerEnter(Collider trigger, Collider other) => Trigger("OnTriggerEnter", trigger, other, true);
         public static void TriggerStay(Collider trigger, Collider other) => Trigger("OnTriggerStay", trigger, other, true);
-        public static void TriggerExit(Collider trigger, Collider other) => Trigger("OnTriggerExit", trigger, other, false);
 
         /// <summary>self touches other; normal points out of other towards self, impulse is the
         /// impulse of the contact.</summary>

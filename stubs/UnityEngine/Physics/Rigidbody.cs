@@ -31,7 +31,6 @@ namespace UnityEngine
         Vector3 spin;
         bool kinematic;
         public float mass = 1f;
-        public bool useGravity = true;
         public RigidbodyConstraints constraints;
         public RigidbodyInterpolation interpolation;
         public float maxAngularVelocity = 7f;

@@ -48,8 +48,6 @@ namespace UnityEngine
 
         public void SetVector(string name, Vector4 value) => properties[name] = value;
 
-        public Vector4 GetVector(string name) => properties.TryGetValue(name, out object v) && v is Vector4 x ? x : default;
-
         /// <summary>Takes every property value of source; the shader stays.</summary>
         public void CopyPropertiesFromMaterial(Material source)
         {

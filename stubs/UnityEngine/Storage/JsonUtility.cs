@@ -20,10 +20,9 @@ namespace UnityEngine
     {
         const int MaxDepth = 10; // the engine's serialization depth limit
 
-        static readonly JsonSerializer writer = JsonSerializer.Create(new JsonSerializerSettings { ContractResolver = new FieldResolver(true) });
         static readonly JsonSerializer reader = JsonSerializer.Create(new JsonSerializerSettings
         {
-            ContractResolver = new FieldResolver(false),
+            ContractResolver = new FieldResolver(),
             ObjectCreationHandling = ObjectCreationHandling.Auto,
             // A value of the wrong kind leaves the field as it was instead of failing the whole read.
             Error = (sender, args) => args.ErrorContext.Handled = true,
@@ -44,16 +43,6 @@ namespace UnityEngine
             if (objectToOverwrite == null) throw new ArgumentNullException(nameof(objectToOverwrite));
             if (string.IsNullOrEmpty(json)) return;
             Populate(json, objectToOverwrite);
-        }
-
-        public static string ToJson(object obj) => ToJson(obj, false);
-
-        public static string ToJson(object obj, bool prettyPrint)
-        {
-            if (obj == null) return "";
-            var text = new StringWriter();
-            writer.Serialize(new JsonTextWriter(text) { Formatting = prettyPrint ? Formatting.Indented : Formatting.None }, obj);
-            return text.ToString();
         }
 
         static void Populate(string json, object target)
@@ -151,9 +140,6 @@ namespace UnityEngine
 
         class FieldResolver : DefaultContractResolver
         {
-            readonly bool writing;
-            public FieldResolver(bool writing) { this.writing = writing; }
-
             protected override List<MemberInfo> GetSerializableMembers(Type objectType) =>
                 SerializedFields(objectType).Cast<MemberInfo>().ToList();
 
@@ -164,20 +150,8 @@ namespace UnityEngine
                 property.Ignored = false;
                 Type t = property.PropertyType;
                 if (t.IsArray || IsList(t)) property.ObjectCreationHandling = ObjectCreationHandling.Replace;
-                if (writing && (t.IsArray || IsList(t) || t == typeof(string))) property.ValueProvider = new NoNulls(property.ValueProvider, t);
                 return property;
             }
-        }
-
-        // Like the engine, writes a null string as "" and a null array or list as [].
-        class NoNulls : IValueProvider
-        {
-            readonly IValueProvider inner;
-            readonly Type type;
-            public NoNulls(IValueProvider inner, Type type) { this.inner = inner; this.type = type; }
-            public void SetValue(object target, object value) => inner.SetValue(target, value);
-            public object GetValue(object target) => inner.GetValue(target)
-                ?? (type == typeof(string) ? "" : type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Create(type));
         }
     }
 }

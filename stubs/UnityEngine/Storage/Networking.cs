@@ -30,7 +30,7 @@ namespace UnityEngine.Networking
     }
 
     // Runs on a shared HttpClient on the thread pool; the results are set before isDone.
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         // Cookies are sent exactly as the caller's "Cookie" header gives them.
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseCookies = false });
@@ -61,11 +61,6 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
-
-        public string GetRequestHeader(string name) => requestHeaders.TryGetValue(name, out string v) ? v : null;
-
-        public string GetResponseHeader(string name) =>
-            responseHeaders != null && responseHeaders.TryGetValue(name, out string v) ? v : null;
 
         // Null until a response arrived.
         public Dictionary<string, string> GetResponseHeaders() =>
@@ -119,7 +114,5 @@ namespace UnityEngine.Networking
                 error = e is TaskCanceledException ? "Request timeout" : e.InnerException?.Message ?? e.Message;
             }
         }
-
-        public void Dispose() { }
     }
 }

@@ -7,7 +7,6 @@ using Newtonsoft.Json.Linq;
 namespace UnityEngine
 {
     // Kept in prefs.json under Application.persistentDataPath, written on every change.
-    // Values keep their kind: GetInt on a key set with SetFloat gives the default, as in the engine.
     public static class PlayerPrefs
     {
         static readonly object gate = new object();
@@ -63,24 +62,12 @@ namespace UnityEngine
         public static bool HasKey(string key) { lock (gate) return Prefs().ContainsKey(key); }
 
         public static int GetInt(string key, int defaultValue = 0) => (int?)Get(key, JTokenType.Integer) ?? defaultValue;
-        public static float GetFloat(string key, float defaultValue = 0f) => (float?)Get(key, JTokenType.Float) ?? defaultValue;
-        public static string GetString(string key, string defaultValue = "") => (string)Get(key, JTokenType.String) ?? defaultValue;
 
         public static void SetInt(string key, int value) => Set(key, new JValue(value));
-        public static void SetFloat(string key, float value) => Set(key, new JValue(value));
-        public static void SetString(string key, string value) => Set(key, new JValue(value ?? ""));
-
-        public static void DeleteKey(string key)
-        {
-            lock (gate) { if (Prefs().Remove(key)) Write(); }
-        }
 
         public static void DeleteAll()
         {
             lock (gate) { Prefs().RemoveAll(); Write(); }
         }
-
-        // Every change is already on disk.
-        public static void Save() { }
     }
 }

@@ -26,12 +26,6 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Load(path) as T;
 
-        public static Object Load(string path, Type systemTypeInstance)
-        {
-            Object asset = Load(path);
-            return asset != null && systemTypeInstance.IsInstanceOfType(asset) ? asset : null;
-        }
-
         // Like the engine, the folder's subfolders are included. Missing folder -> empty array.
         public static Object[] LoadAll(string path) => Files(path).Select(Read).ToArray<Object>();
 
@@ -47,7 +41,5 @@ namespace UnityEngine
         }
 
         static TextAsset Read(string file) => new TextAsset(Path.GetFileNameWithoutExtension(file), File.ReadAllBytes(file));
-
-        public static void UnloadAsset(Object assetToUnload) { }
     }
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
     {
         readonly byte[] content;
 
-        public TextAsset() : this("") { }
-        public TextAsset(string text) { content = Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(string name, byte[] bytes) { this.name = name; content = bytes; }
 
         public byte[] bytes => content;

@@ -1,18 +1,16 @@
 // Stand-in of the Unity engine's WWW, written from the game's calls.
 using System;
-using System.Collections.Generic;
 using UnityEngine.Networking;
 
 namespace UnityEngine
 {
     // Starts the request at once; a coroutine that yields it resumes when it is done.
-    public class WWW : CustomYieldInstruction, IDisposable
+    public class WWW : CustomYieldInstruction
     {
         readonly UnityWebRequest request;
         readonly UnityWebRequestAsyncOperation operation;
 
         public WWW(string url) : this(UnityWebRequest.Get(url)) { }
-        public WWW(string url, WWWForm form) : this(UnityWebRequest.Post(url, form)) { }
 
         WWW(UnityWebRequest request)
         {
@@ -22,15 +20,10 @@ namespace UnityEngine
 
         public override bool keepWaiting => !operation.isDone;
         public bool isDone => operation.isDone;
-        public string url => request.url;
 
         // Null on success; the failure message, or the HTTP status for status >= 400.
         public string error => isDone ? request.error : null;
         public string text => isDone ? request.downloadHandler.text : "";
         public byte[] bytes => isDone ? request.downloadHandler.data ?? Array.Empty<byte>() : Array.Empty<byte>();
-        public Dictionary<string, string> responseHeaders =>
-            (isDone ? request.GetResponseHeaders() : null) ?? new Dictionary<string, string>();
-
-        public void Dispose() { }
     }
 }
