@@ -101,6 +101,7 @@ namespace Example
         {
             string s = go.name + (go.activeInHierarchy ? " active" : " inactive");
             if (go.GetComponent<Text>() is Text text) s += " text=\"" + text.text + "\"" + (text.enabled ? "" : " (hidden)");
+            if (go.GetComponent<InputField>() is InputField field) s += " input=\"" + field.text + "\"";
             if (go.GetComponent<Image>() is Image image) s += " color=" + image.color + (image.enabled ? "" : " (hidden)");
             if (go.GetComponent<Animator>() is Animator animator)
                 for (int layer = 0; layer < 2; layer++)
