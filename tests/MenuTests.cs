@@ -1,4 +1,3 @@
-using Example;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using UnityEngine.UI;
@@ -22,13 +21,6 @@ namespace Tests
         {
             SoundManager.Instance.mixer.GetFloat(name, out float volume);
             return volume;
-        }
-
-        /// <summary>The player starts the game again on the same data.</summary>
-        static void Restart()
-        {
-            Scenes.Boot();
-            Until(() => Menu.Instance != null && !string.IsNullOrEmpty(LevelFileManager.Instance.dataRecieved.d.sid));
         }
 
         static void Ride(string command)

@@ -4,7 +4,6 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Text.Json;
-using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -133,10 +132,7 @@ namespace Tests
             Assert.Equal(id, SceneToScene.levelID);
             Assert.Equal(4f, SceneToScene.levelVote);
 
-            Scenes.Boot(); // the player starts the game again
-            Until(() => Menu.Instance != null && !string.IsNullOrEmpty(LevelFileManager.Instance.dataRecieved.d.sid));
-            SceneToScene.levelID = 0;
-            SceneToScene.levelVote = 0;
+            Restart();
             Do("MainCanvas/PlayPanel/UserCreatedButton OnSubmit");
             Do("MainCanvas/UserCreatedPanel/TopButtons/SortFavouriteButton OnSubmit");
             Assert.Equal(name, Row(0, "NameText"));

@@ -8,7 +8,7 @@ namespace Tests
     {
         const string Ctl = "InGameController ", Lo = "Level/LevelObjects/", Frame = " Bikes/Bike0/Frame", Rider = "Bikes/Bike0/Frame/Character/CharacterCollider",
             Pause = "InGameCanvas/PausePanel/", PauseButton = "InGameCanvas/InGamePanel/PauseButton OnSubmit",
-            RestartButton = "InGameCanvas/InGamePanel/ControlButtons/RightHanded/RestartButton", Restart = RestartButton + " OnSubmit";
+            RestartButton = "InGameCanvas/InGamePanel/ControlButtons/RightHanded/RestartButton", PressRestart = RestartButton + " OnSubmit";
 
         /// <summary>The first Play loads easy1-F straight away.</summary>
         static InGameController FirstPlay()
@@ -152,7 +152,7 @@ namespace Tests
             Assert.Equal(2, game.collectedStars);
 
             Do("hit " + Rider + " 10");
-            Do(Restart);
+            Do(PressRestart);
             Assert.Equal(new Vector3(0, 0, 20), game.currentBike.position);
             Assert.True(Obj("Star", 1).GetComponent<Collider>().enabled);
             Assert.False(Obj("Star").GetComponent<Collider>().enabled);
@@ -192,7 +192,7 @@ namespace Tests
             Assert.Equal(0f, limbs.GetLayerWeight(4));
 
             // With no checkpoint passed the restart is a full retry.
-            Do(Restart);
+            Do(PressRestart);
             Assert.False(game.dead || game.ragdoll.ragdoll || bone.boneMesh.enabled || bone.GetComponent<Collider>().enabled);
             Assert.Same(game.frame, game.ragdoll.transform.parent);
             Assert.Equal(0f, limbs.GetLayerWeight(2));
@@ -210,7 +210,7 @@ namespace Tests
             Do("touch " + Lo + "Star" + Frame);
             Do("touch " + Lo + "Checkpoint" + Frame);
             Do("hit " + Rider + " 10");
-            Do(Restart);
+            Do(PressRestart);
             Do(Ctl + "Accelerate");
             Do("touch Finish" + Frame);
             Assert.Equal("InGame Finished", Layer(0));
@@ -355,7 +355,7 @@ namespace Tests
 
             Do("touch " + Lo + "JumpOff" + Frame);
             Assert.True(game.dead);
-            Do(Restart);
+            Do(PressRestart);
             Assert.True(!game.dead && box.activeSelf);
             Do(Ctl + "Accelerate");
             Do("hit " + Lo + "Spikes 1" + Frame);

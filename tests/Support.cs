@@ -31,9 +31,16 @@ namespace Tests
                 ServerUrl = server.Urls.First() + "/";
             }
             Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString()));
+            LevelFileManager.url = ServerUrl;
+            Restart();
+        }
+
+        /// <summary>The player starts the game (again, on the same data): a new process's static
+        /// state, scene 0, then the menu up and logged in.</summary>
+        protected static void Restart()
+        {
             foreach (FieldInfo f in typeof(SceneToScene).GetFields(BindingFlags.Static | BindingFlags.Public))
                 f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            LevelFileManager.url = ServerUrl;
             Scenes.Boot();
             Until(() => Menu.Instance != null && !string.IsNullOrEmpty(LevelFileManager.Instance.dataRecieved.d.sid));
         }

@@ -1,5 +1,7 @@
 using System;
+using System.Reflection;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Example
@@ -42,11 +44,20 @@ namespace Example
             return Ui(name, parent).gameObject.AddComponent<Image>();
         }
 
-        public static Button Button(string name, Transform parent)
+        /// <summary>A button; onClick, when given, is its click entry, as the scene file's.</summary>
+        public static Button Button(string name, Transform parent, UnityAction onClick = null)
         {
             RectTransform rect = Ui(name, parent);
             rect.gameObject.AddComponent<Image>();
-            return rect.gameObject.AddComponent<Button>();
+            Button button = rect.gameObject.AddComponent<Button>();
+            if (onClick != null) button.onClick.AddListener(onClick);
+            return button;
+        }
+
+        /// <summary>Sets a private [SerializeField] field, as the scene file does.</summary>
+        public static void SetField(object target, string field, object value)
+        {
+            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         public static Material Material(string name)

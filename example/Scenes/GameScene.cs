@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using B = Example.Build;
 
@@ -73,7 +71,7 @@ namespace Example
                 LevelEditor levelEditor = camera.AddComponent<LevelEditor>();
                 game.levelEditor = levelEditor;
                 RectTransform canvas = B.Ui("EditorCanvas", null);
-                SetField(game, "editorCanvas", canvas.gameObject.AddComponent<Canvas>());
+                B.SetField(game, "editorCanvas", canvas.gameObject.AddComponent<Canvas>());
                 RectTransform panel = B.Ui("EditorPanel", canvas);
                 levelNameInputField = B.Ui("LevelNameInputField", panel).gameObject.AddComponent<InputField>();
                 EditorUi.Build(canvas, levelEditor);
@@ -98,7 +96,7 @@ namespace Example
         static List<Text> InGameCanvas(InGameController game)
         {
             RectTransform canvas = B.Ui("InGameCanvas", null);
-            SetField(game, "ingameCanvas", canvas.gameObject.AddComponent<Canvas>());
+            B.SetField(game, "ingameCanvas", canvas.gameObject.AddComponent<Canvas>());
             game.inGameAnimator = canvas.gameObject.AddComponent<Animator>();
             game.inGameAnimator.AddLayerStates(1, "Empty", "InGame Wheelie Show", "InGame Wheelie Break", "InGame Stoppie Show",
                 "InGame Stoppie Break", "InGame Airtime Show", "InGame Airtime Break", "InGame Backflip Show",
@@ -107,8 +105,8 @@ namespace Example
             RectTransform inGame = B.Ui("InGamePanel", canvas);
             RectTransform controls = B.Ui("ControlButtons", inGame);
             foreach (string hand in new[] { "LeftHanded", "RightHanded" })
-                Button("RestartButton", B.Ui(hand, controls), game.ToCheckpoint);
-            Button("PauseButton", inGame, game.Pause);
+                B.Button("RestartButton", B.Ui(hand, controls), game.ToCheckpoint);
+            B.Button("PauseButton", inGame, game.Pause);
             game.gameObject.AddComponent<Timer>().timerText = B.Text("Timer", inGame, "00:00:00");
 
             VisualTrack track = game.gameObject.AddComponent<VisualTrack>();
@@ -140,23 +138,23 @@ namespace Example
                 objectivesTexts.Add(B.Text("Objective" + i, pause));
                 game.starAnimator[i] = B.Ui("Star" + i, pause).gameObject.AddComponent<Animator>();
             }
-            Button("Continue", pause, game.Continue);
-            Button("Retry", pause, () => game.Retry());
-            Button("Quit", pause, game.Quit);
-            game.nextButton = Button("Next", pause, game.Next);
+            B.Button("Continue", pause, game.Continue);
+            B.Button("Retry", pause, () => game.Retry());
+            B.Button("Quit", pause, game.Quit);
+            game.nextButton = B.Button("Next", pause, game.Next);
             game.nextText = B.Text("NextText", game.nextButton.transform, "Next").gameObject;
             game.unlockText = B.Text("Unlock", game.nextButton.transform, "Unlock").gameObject;
             game.unlockBreakLine = B.Image("UnlockBreakLine", game.nextButton.transform).gameObject;
             game.buyUnlock = B.Ui("BuyUnlock", game.nextButton.transform).gameObject;
             B.Text("UnlockText", game.buyUnlock.transform);
-            Button("UnlockWithAd", pause, game.UnlockLevelWithAds);
+            B.Button("UnlockWithAd", pause, game.UnlockLevelWithAds);
 
             RectTransform rate = B.Ui("RatePanel", canvas);
             game.rateButtons = new Button[5];
             for (int i = 0; i < 5; i++)
             {
                 int vote = i + 1;
-                game.rateButtons[i] = Button("Rate" + vote, rate, () => game.RateLevel(vote));
+                game.rateButtons[i] = B.Button("Rate" + vote, rate, () => game.RateLevel(vote));
                 B.Image("StarFill", game.rateButtons[i].transform).enabled = false;
             }
             game.rateTip = B.Text("RateTip", rate, "Rate this level");
@@ -183,19 +181,6 @@ namespace Example
             addStars.animator = addStars.addPanel.AddComponent<Animator>();
             addStars.addPanel.SetActive(false);
             return objectivesTexts;
-        }
-
-        static Button Button(string name, Transform parent, UnityAction onClick)
-        {
-            Button button = B.Button(name, parent);
-            button.onClick.AddListener(onClick);
-            return button;
-        }
-
-        /// <summary>Sets a private [SerializeField] field, as the scene file does.</summary>
-        static void SetField(object target, string field, object value)
-        {
-            target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
     }
 }

@@ -1,5 +1,4 @@
 using UnityEngine;
-using UnityEngine.Events;
 using UnityEngine.UI;
 using B = Example.Build;
 
@@ -33,27 +32,27 @@ namespace Example
             Transform canvas = B.Obj("MainCanvas", null, typeof(RectTransform), typeof(Canvas), typeof(Animator)).transform;
             menu.menuAnimator = canvas.GetComponent<Animator>();
             menu.logoAnimator = B.Ui("Logo", canvas).gameObject.AddComponent<Animator>();
-            menu.screenTapButton = Btn("ScreenTapButton", canvas, menu.BreakLogo);
+            menu.screenTapButton = B.Button("ScreenTapButton", canvas, menu.BreakLogo);
             menu.songTimes = new[] { 0f, 8.6f };
 
             Transform home = B.Ui("HomePanel", canvas);
             menu.appText = B.Text("AppText", home);
-            Btn("PlayButton", home, menu.Play);
-            Btn("EditorButton", home, menu.Editor);
-            Btn("SettingsButton", home, menu.Settings);
+            B.Button("PlayButton", home, menu.Play);
+            B.Button("EditorButton", home, menu.Editor);
+            B.Button("SettingsButton", home, menu.Settings);
             Transform exit = B.Ui("ExitPanel", canvas);
-            Btn("YesButton", exit, menu.Exit);
-            Btn("NoButton", exit, menu.Back);
+            B.Button("YesButton", exit, menu.Exit);
+            B.Button("NoButton", exit, menu.Back);
 
             Transform play = Panel("PlayPanel", canvas, menu);
-            Btn("LevelsButton", play, menu.Levels);
-            Btn("UserCreatedButton", play, menu.UserCreated);
-            Btn("CustomizeButton", play, menu.Customization);
+            B.Button("LevelsButton", play, menu.Levels);
+            B.Button("UserCreatedButton", play, menu.UserCreated);
+            B.Button("CustomizeButton", play, menu.Customization);
 
             Transform levels = Panel("LevelsPanel", canvas, menu);
-            Btn("EasyButton", levels, menu.Easy);
-            Btn("MediumButton", levels, menu.Medium);
-            Btn("HardButton", levels, menu.Hard);
+            B.Button("EasyButton", levels, menu.Easy);
+            B.Button("MediumButton", levels, menu.Medium);
+            B.Button("HardButton", levels, menu.Hard);
             RectTransform levelElement = LevelElement();
             menu.levelLists.Add(LevelsList(Panel("EasyPanel", canvas, menu), "Levels/Easy/", levelElement, 0, 0, 2));
             menu.levelLists.Add(LevelsList(Panel("MediumPanel", canvas, menu), "Levels/Medium/", levelElement, 5));
@@ -62,36 +61,29 @@ namespace Example
             menu.userLevelsList = UserLevels(Panel("UserCreatedPanel", canvas, menu), menu);
             menu.levelsEditorList = EditorList(Panel("EditorPanel", canvas, menu), menu);
             Transform delete = B.Ui("DeletePanel", canvas);
-            Btn("YesButton", delete, menu.DeleteYes);
-            Btn("NoButton", delete, menu.DeleteNo);
+            B.Button("YesButton", delete, menu.DeleteYes);
+            B.Button("NoButton", delete, menu.DeleteNo);
 
             Transform settings = Panel("SettingsPanel", canvas, menu);
-            Btn("SfxButton", settings, menu.ToogleSFX);
-            Btn("MusicButton", settings, menu.ToogleMusic);
-            Btn("HandButton", settings, menu.ToogleHand);
-            Btn("ResetButton", settings, menu.Reset);
-            Btn("AboutButton", settings, menu.About);
+            B.Button("SfxButton", settings, menu.ToogleSFX);
+            B.Button("MusicButton", settings, menu.ToogleMusic);
+            B.Button("HandButton", settings, menu.ToogleHand);
+            B.Button("ResetButton", settings, menu.Reset);
+            B.Button("AboutButton", settings, menu.About);
             Panel("AboutPanel", canvas, menu);
             Transform reset = B.Ui("ResetPanel", canvas);
-            Btn("YesButton", reset, menu.ResetYes);
-            Btn("NoButton", reset, menu.ResetNo);
+            B.Button("YesButton", reset, menu.ResetYes);
+            B.Button("NoButton", reset, menu.ResetNo);
 
             Customization(Panel("CustomizationPanel", canvas, menu), menu);
             Stars(canvas, menu);
-        }
-
-        static Button Btn(string name, Transform parent, UnityAction onClick)
-        {
-            Button button = B.Button(name, parent);
-            button.onClick.AddListener(onClick);
-            return button;
         }
 
         /// <summary>A menu screen with its Back button.</summary>
         static Transform Panel(string name, Transform canvas, Menu menu)
         {
             Transform panel = B.Ui(name, canvas);
-            Btn("BackButton", panel, menu.Back);
+            B.Button("BackButton", panel, menu.Back);
             return panel;
         }
 
@@ -210,12 +202,12 @@ namespace Example
             });
 
             Transform top = B.Ui("TopButtons", panel);
-            B.Image("SelectionLine", Btn("SortNewButton", top, menu.OrderNew).transform);
-            B.Image("SelectionLine", Btn("SortTopButton", top, menu.OrderTop).transform);
-            B.Image("SelectionLine", Btn("SortFavouriteButton", top, menu.OrderFavourite).transform);
-            B.Image("SelectionLine", Btn("SortSearchButton", top, menu.OrderSearch).transform);
+            B.Image("SelectionLine", B.Button("SortNewButton", top, menu.OrderNew).transform);
+            B.Image("SelectionLine", B.Button("SortTopButton", top, menu.OrderTop).transform);
+            B.Image("SelectionLine", B.Button("SortFavouriteButton", top, menu.OrderFavourite).transform);
+            B.Image("SelectionLine", B.Button("SortSearchButton", top, menu.OrderSearch).transform);
             InputField search = B.Ui("SearchField", top).gameObject.AddComponent<InputField>();
-            Btn("SearchButton", top, () => menu.Search(search));
+            B.Button("SearchButton", top, () => menu.Search(search));
             return users;
         }
 
@@ -223,7 +215,7 @@ namespace Example
         {
             LevelsEditorList list = ScrollList(panel, out RectTransform content).gameObject.AddComponent<LevelsEditorList>();
             // The first card of the list adds a level; the saved levels follow it.
-            Btn("AddLevelButton", content, menu.AddLevel);
+            B.Button("AddLevelButton", content, menu.AddLevel);
             list.elementPrefab = Assets.Build(() =>
             {
                 RectTransform element = B.Ui("LevelElement", null);
@@ -245,7 +237,7 @@ namespace Example
             for (int i = 0; i < tabNames.Length; i++)
             {
                 int state = i;
-                icons[i] = B.Image("Icon", Btn(tabNames[i], tabs, () => menu.CustomizationStateSwitch(state)).transform);
+                icons[i] = B.Image("Icon", B.Button(tabNames[i], tabs, () => menu.CustomizationStateSwitch(state)).transform);
             }
             menu.bikeIcon = icons[0];
             menu.wheelsIcon = icons[1];
@@ -253,10 +245,10 @@ namespace Example
             menu.upBodyIcon = icons[3];
             menu.lowBodyIcon = icons[4];
 
-            menu.prevItemButton = Btn("PrevButton", panel, menu.PrevItem);
-            menu.nextItemButton = Btn("NextButton", panel, menu.NextItem);
+            menu.prevItemButton = B.Button("PrevButton", panel, menu.PrevItem);
+            menu.nextItemButton = B.Button("NextButton", panel, menu.NextItem);
             menu.itemCounterText = B.Text("CounterText", panel);
-            menu.selectButton = (RectTransform)Btn("SelectButton", panel, menu.ItemSelect).transform;
+            menu.selectButton = (RectTransform)B.Button("SelectButton", panel, menu.ItemSelect).transform;
             menu.selectStarImage = B.Image("StarImage", menu.selectButton).gameObject;
             menu.selectCostText = B.Text("Cost", menu.selectButton);
             menu.selectCost = menu.selectCostText.gameObject;
@@ -272,10 +264,10 @@ namespace Example
             stars.animator = stars.gameObject.AddComponent<Animator>();
             stars.animator.AddLayerStates(1, "StarsScore OpenAddPanel", "StarsScore CloseAddPanel", "StarsScore BikeOpenAddPanel",
                 "StarsScore BikeCloseAddPanel", "StarsScore BuyButtonShow", "StarsScore BuyButtonHide");
-            Btn("AddButton", stars.transform, menu.AddPanel);
+            B.Button("AddButton", stars.transform, menu.AddPanel);
             Transform addPanel = B.Ui("AddPanel", stars.transform);
-            Btn("FreeStarsButton", addPanel, menu.FreeStarsRewardedVideo);
-            Btn("BuyButton", addPanel, menu.BuyButton);
+            B.Button("FreeStarsButton", addPanel, menu.FreeStarsRewardedVideo);
+            B.Button("BuyButton", addPanel, menu.BuyButton);
         }
     }
 }
