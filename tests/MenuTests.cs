@@ -23,13 +23,6 @@ namespace Tests
             return volume;
         }
 
-        static void Ride(string command)
-        {
-            Do(command);
-            Until(() => Scene == "Game" && InGameController.Instance != null);
-            Wait(0.5f);
-        }
-
         [Fact]
         public void J4_ALockedLevelIsBoughtWithStarsThenPlayed_TooFewStarsTakeNothing()
         {

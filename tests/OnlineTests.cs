@@ -78,13 +78,6 @@ namespace Tests
             Do("MainCanvas/UserCreatedPanel/List RepositionVisualElements");
         }
 
-        static void Ride(string command)
-        {
-            Do(command);
-            Until(() => Scene == "Game" && InGameController.Instance != null);
-            Wait(0.5f);
-        }
-
         static string Row(int row, string text) => Find(Rows + row + "/" + text).GetComponent<Text>().text;
 
         [Fact]

@@ -52,9 +52,7 @@ namespace Tests
             PlayerPrefs.SetInt("2CurrentWheels", 1);
             PlayerPrefs.SetInt("CurrentHelmet", 3);
             PlayerPrefs.SetInt("CurrentUpBody", 1);
-            Do("MainCanvas/HomePanel/PlayButton OnSubmit");
-            Until(() => Scene == "Game" && InGameController.Instance != null);
-            Wait(0.5f);
+            Ride("MainCanvas/HomePanel/PlayButton OnSubmit");
 
             InGameController game = InGameController.Instance;
             Assert.Equal("easy1-F", Level.Instance.level.name);

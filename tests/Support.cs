@@ -62,6 +62,14 @@ namespace Tests
 
         protected static void Wait(float seconds) => Engine.Run(seconds);
 
+        /// <summary>A command that loads the Game scene, then the level's first frames.</summary>
+        protected static void Ride(string command)
+        {
+            Do(command);
+            Until(() => Scene == "Game" && InGameController.Instance != null);
+            Wait(0.5f);
+        }
+
         protected static GameObject Find(string path) => Example.Program.Find(path);
 
         protected static string Scene => UnityEngine.SceneManagement.SceneManager.GetActiveScene().name;
