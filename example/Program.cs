@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -57,6 +58,9 @@ namespace Example
                     if (words[2] == "on") PhysicsHost.Rest(wheel, ground, Vector3.up);
                     else PhysicsHost.Release(wheel, ground);
                     break;
+                case "scroll":
+                    Find(words[1]).GetComponentInChildren<Scrollbar>().value = float.Parse(words[2], CultureInfo.InvariantCulture);
+                    break;
                 case "show":
                     Console.WriteLine(Show(Find(words[1])));
                     return;
@@ -69,16 +73,26 @@ namespace Example
             Engine.Frame();
         }
 
-        /// <summary>An object by path from a root object, inactive ones included.</summary>
+        /// <summary>An object by path from a root object, inactive ones included; a segment
+        /// `Name#n` names the n-th sibling of that name, counting from 1.</summary>
         public static GameObject Find(string path)
         {
-            string[] parts = path.Split('/', 2);
-            foreach (GameObject root in Engine.Objects.Where(o => o.transform.parent == null && o.name == parts[0]))
+            Transform found = Find(Engine.Objects.Where(o => o.transform.parent == null).Select(o => o.transform), path.Split('/'), 0);
+            if (found == null) throw new ArgumentException("no object " + path);
+            return found.gameObject;
+        }
+
+        static Transform Find(IEnumerable<Transform> siblings, string[] parts, int depth)
+        {
+            string[] segment = parts[depth].Split('#');
+            IEnumerable<Transform> named = siblings.Where(t => t.name == segment[0]);
+            if (segment.Length > 1) named = named.Skip(int.Parse(segment[1]) - 1).Take(1);
+            foreach (Transform t in named)
             {
-                Transform found = parts.Length == 1 ? root.transform : root.transform.Find(parts[1]);
-                if (found != null) return found.gameObject;
+                Transform found = depth == parts.Length - 1 ? t : Find(t.Cast<Transform>(), parts, depth + 1);
+                if (found != null) return found;
             }
-            throw new ArgumentException("no object " + path);
+            return null;
         }
 
         static Collider Collider(string path) => Find(path).GetComponentInChildren<Collider>();
@@ -96,10 +110,12 @@ namespace Example
             return text;
         }
 
-        /// <summary>What the screen shows of an object: active state, text, colour, animator states.</summary>
+        /// <summary>What the screen shows of an object: active state, text, colour, animator states;
+        /// where an object that is not UI stands.</summary>
         public static string Show(GameObject go)
         {
             string s = go.name + (go.activeInHierarchy ? " active" : " inactive");
+            if (!(go.transform is RectTransform)) s += " at " + go.transform.position + " rot " + go.transform.rotation.eulerAngles;
             if (go.GetComponent<Text>() is Text text) s += " text=\"" + text.text + "\"" + (text.enabled ? "" : " (hidden)");
             if (go.GetComponent<InputField>() is InputField field) s += " input=\"" + field.text + "\"";
             if (go.GetComponent<Image>() is Image image) s += " color=" + image.color + (image.enabled ? "" : " (hidden)");

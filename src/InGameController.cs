@@ -833,6 +833,7 @@ public class InGameController : MonoBehaviour
     public void Retry(bool toFirstCheckpointRetry = false)
     {        
         SoundManager.Instance.PlaySfx("UI Click");
+        blockHWButtons = false;
         if (handlingChangeCoroutine != null) StopCoroutine(handlingChangeCoroutine);
         handlingChange = false;
         toCheckpointButton.SetActive(false);

@@ -195,8 +195,10 @@ public class LevelEditor : MonoBehaviour
         if (selectedSettings.CheckSnap())
             selectedSettings.DisableSnap();
         else
+        {
             selectedSettings.EnableSnap();
-        selectedSettings.ShowSnap();
+            selectedSettings.ShowSnap();
+        }
     }
 
     public void SetLocation(int index)
@@ -231,8 +233,10 @@ public class LevelEditor : MonoBehaviour
         InGameController.Instance.Init();
     }
 
+    /// <summary>Saves the level on screen first: the upload sends the last saved state.</summary>
     public void Upload()
     {
+        SaveLevel();
         Level.Instance.UploadLevel();
     }
 }

@@ -51,7 +51,7 @@ namespace Tests
             Assert.True(Shown(List + forest + ".lvl/Forest"));
             Assert.False(Shown(List + forest + ".lvl/Desert"));
 
-            Do("Menu DeleteLevel @" + List + forest + ".lvl");
+            Do(List + forest + ".lvl/DeleteButton OnSubmit");
             Assert.Equal("MainMenu Editor Delete", Menu.Instance.menuAnimator.CurrentStateName(0));
             Assert.True(File.Exists(LevelFile(forest)));
             Do("MainCanvas/DeletePanel/YesButton OnSubmit");
@@ -73,6 +73,10 @@ namespace Tests
             Assert.Equal(3, Level.Instance.levelGameObjects.Count);
             Do(Buttons + "Delete OnSubmit");
             Do("MainCamera Select @Level/LevelObjects/Box");
+            Do(Buttons + "ToggleSnap OnSubmit");
+            Assert.True(Find("Level/LevelObjects/Box/SnapPoint").activeSelf);
+            Do(Buttons + "ToggleSnap OnSubmit");
+            Assert.False(Find("Level/LevelObjects/Box/SnapPoint").activeSelf);
             Do(Buttons + "SwitchType OnSubmit");
             Do(Buttons + "ToggleGravity OnSubmit");
             Do(Buttons + "Save OnSubmit");

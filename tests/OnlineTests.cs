@@ -71,12 +71,8 @@ namespace Tests
             Until(() => List.listNew.Count > 0);
         }
 
-        /// <summary>The player scrolls the list to its bottom.</summary>
-        static void ScrollDown()
-        {
-            Find("MainCanvas/UserCreatedPanel/List/Scrollbar Vertical").GetComponent<Scrollbar>().value = 0f;
-            Do("MainCanvas/UserCreatedPanel/List RepositionVisualElements");
-        }
+        /// <summary>The player drags the list to its bottom.</summary>
+        static void ScrollDown() => Do("scroll MainCanvas/UserCreatedPanel/List 0");
 
         static string Row(int row, string text) => Find(Rows + row + "/" + text).GetComponent<Text>().text;
 
@@ -119,7 +115,7 @@ namespace Tests
             OpenUserLevels();
             Assert.Equal(name, Row(0, "NameText"));
 
-            Ride("Menu DownloadUserLevel @" + Rows + "0");
+            Ride(Rows + "0/DownloadButton OnSubmit");
             Assert.True(File.Exists(LevelFileManager.Instance.path + "Download/" + name + "-0D.lvl"));
             Assert.Equal(name + "-0D", Level.Instance.level.name);
             Assert.Equal(id, SceneToScene.levelID);
@@ -129,7 +125,7 @@ namespace Tests
             Do("MainCanvas/PlayPanel/UserCreatedButton OnSubmit");
             Do("MainCanvas/UserCreatedPanel/TopButtons/SortFavouriteButton OnSubmit");
             Assert.Equal(name, Row(0, "NameText"));
-            Ride("Menu PlayUserLevel @" + Rows + "0");
+            Ride(Rows + "0/PlayButton OnSubmit");
             Assert.Equal(name + "-0D", Level.Instance.level.name);
             Assert.Equal(id, SceneToScene.levelID);
             Assert.Equal(4f, SceneToScene.levelVote);
@@ -202,6 +198,7 @@ namespace Tests
 
             Find("EditorCanvas/EditorPanel/LevelNameInputField").GetComponent<InputField>().text = name;
             Do("EditorCanvas/Buttons/Rename OnSubmit");
+            Do("EditorCanvas/Buttons/AddBox OnSubmit"); // placed after the last save
             Do("EditorCanvas/Buttons/Upload OnSubmit");
             Until(() => status.text == "Level uploaded");
 
@@ -209,6 +206,8 @@ namespace Tests
             Until(() => Scene == "MainMenu" && Menu.Instance != null);
             OpenUserLevels();
             Assert.Equal(name, Row(0, "NameText"));
+            Ride(Rows + "0/DownloadButton OnSubmit");
+            Assert.Contains(Level.Instance.levelGameObjects, o => o.name == "Box");
             Assert.Empty(Engine.Exceptions);
         }
     }

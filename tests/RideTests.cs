@@ -38,13 +38,6 @@ namespace Tests
 
         static GameObject Obj(string name, int n = 0) => Level.Instance.levelGameObjects.Where(o => o.name == name).ElementAt(n);
 
-        /// <summary>The frame in a trigger `touch` cannot name (a second star).</summary>
-        static void Touch(GameObject trigger)
-        {
-            PhysicsHost.TriggerStay(trigger.GetComponent<Collider>(), Find(Frame.Trim()).GetComponent<Collider>());
-            Engine.Frame();
-        }
-
         /// <summary>The rear wheel on the ground for a while.</summary>
         static void Ride(float seconds)
         {
@@ -148,7 +141,7 @@ namespace Tests
             Do("touch " + Lo + "Checkpoint" + Frame);
             Assert.Same(Obj("Checkpoint").transform, game.lastCheckpoint);
             Assert.Equal(1, game.appliedStars);
-            Touch(Obj("Star", 1));
+            Do("touch " + Lo + "Star#2" + Frame);
             Assert.Equal(2, game.collectedStars);
 
             Do("hit " + Rider + " 10");
@@ -221,7 +214,7 @@ namespace Tests
             // A clean run with every star meets the other two; the first two give nothing again.
             Do(Pause + "Retry OnSubmit");
             Do(Ctl + "Accelerate");
-            for (int i = 0; i < 3; i++) Touch(Obj("Star", i));
+            for (int i = 1; i <= 3; i++) Do("touch " + Lo + "Star#" + i + Frame);
             Do("touch Finish" + Frame);
             Assert.Equal(4, Stars);
             Assert.Equal("\u2713 Collect 3 stars", Level.Instance.objectivesText[2].text);
@@ -283,6 +276,15 @@ namespace Tests
             Loaded("medium1-D");
             Assert.Equal(1, Stars);
 
+            // Retry on the finish panel gives Escape back; then the rider crashes and the player quits.
+            Do(Ctl + "Accelerate");
+            Do("touch Finish" + Frame);
+            Do(Pause + "Retry OnSubmit");
+            Do("key Escape");
+            Assert.True(InGameController.Instance.paused);
+            Do(Pause + "Continue OnSubmit");
+            Do(Ctl + "Accelerate");
+            Do("hit " + Rider + " 10");
             Do(PauseButton);
             Do(Pause + "Quit OnSubmit");
             Until(() => Scene == "MainMenu" && Menu.Instance != null);

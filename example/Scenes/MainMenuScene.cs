@@ -177,8 +177,10 @@ namespace Example
             viewport.sizeDelta = new Vector2(600, 500);
             RectTransform content = B.Ui("Content", viewport);
             content.sizeDelta = new Vector2(600, 0);
-            B.Ui("Scrollbar Vertical", list).gameObject.AddComponent<Scrollbar>().value = 1f;
+            Scrollbar scrollbar = B.Ui("Scrollbar Vertical", list).gameObject.AddComponent<Scrollbar>();
+            scrollbar.value = 1f;
             UserLevelsList users = list.gameObject.AddComponent<UserLevelsList>();
+            scrollbar.onValueChanged.AddPersistentCall(users, "RepositionVisualElements");
 
             // The row template sits inactive in the list; Start moves it under Content and clones it.
             RectTransform row = B.Ui("Element", list);
@@ -188,8 +190,8 @@ namespace Example
             B.Image("Fill", B.Ui("Stars", row));
             foreach (string text in new[] { "VotesCountText", "BestScoreText", "BestScore", "DateText" }) B.Text(text, row);
             B.Image("Downloading", row);
-            B.Button("DownloadButton", row);
-            B.Button("PlayButton", row);
+            B.Button("DownloadButton", row).onClick.AddPersistentCall(menu, "DownloadUserLevel", row);
+            B.Button("PlayButton", row).onClick.AddPersistentCall(menu, "PlayUserLevel", row);
             users.elementPrefab = row;
             users.loadingElementPrefab = Assets.Build(() =>
             {
@@ -216,16 +218,16 @@ namespace Example
             LevelsEditorList list = ScrollList(panel, out RectTransform content).gameObject.AddComponent<LevelsEditorList>();
             // The first card of the list adds a level; the saved levels follow it.
             B.Button("AddLevelButton", content, menu.AddLevel);
-            list.elementPrefab = Assets.Build(() =>
-            {
-                RectTransform element = B.Ui("LevelElement", null);
-                element.sizeDelta = new Vector2(300, 400);
-                Text name = B.Text("LevelName", B.Ui("LevelNameMask", element));
-                name.gameObject.AddComponent<LocalizatronCall>().enabled = false;
-                foreach (string location in new[] { "Desert", "Arctic", "Forest" }) B.Image(location, element).enabled = false;
-                B.Button("EditButton", element);
-                return element;
-            });
+            // The card template sits inactive in the list; the saved levels' cards are its clones.
+            RectTransform element = B.Ui("LevelElement", list.transform);
+            element.gameObject.SetActive(false);
+            element.sizeDelta = new Vector2(300, 400);
+            Text name = B.Text("LevelName", B.Ui("LevelNameMask", element));
+            name.gameObject.AddComponent<LocalizatronCall>().enabled = false;
+            foreach (string location in new[] { "Desert", "Arctic", "Forest" }) B.Image(location, element).enabled = false;
+            B.Button("EditButton", element);
+            B.Button("DeleteButton", element).onClick.AddPersistentCall(menu, "DeleteLevel", element);
+            list.elementPrefab = element;
             return list;
         }
 

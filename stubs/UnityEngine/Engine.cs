@@ -354,18 +354,26 @@ namespace UnityEngine
             }
         }
 
+        /// <summary>Like the engine, deactivates the whole hierarchy (OnDisable on every behaviour
+        /// in it) before anything in it is destroyed.</summary>
         internal static void DestroyNow(Object obj)
         {
             if (obj is GameObject go)
             {
-                foreach (Transform child in go.transform) DestroyNow(child.gameObject);
-                foreach (Component c in go.components.ToArray()) DestroyComponent(c);
-                go.destroyed = true;
-                go.transform.parent?.children.Remove(go.transform);
-                objects.Remove(go);
+                foreach (MonoBehaviour mb in go.GetComponentsInChildren<MonoBehaviour>()) Deactivate(mb);
+                DestroyHierarchy(go);
             }
             else if (obj is Component c) DestroyComponent(c);
             else obj.destroyed = true;
+        }
+
+        static void DestroyHierarchy(GameObject go)
+        {
+            foreach (Transform child in go.transform) DestroyHierarchy(child.gameObject);
+            foreach (Component c in go.components.ToArray()) DestroyComponent(c);
+            go.destroyed = true;
+            go.transform.parent?.children.Remove(go.transform);
+            objects.Remove(go);
         }
 
         static void DestroyComponent(Component c)
@@ -387,15 +395,46 @@ namespace UnityEngine.Events
     public delegate void UnityAction();
     public delegate void UnityAction<T0, T1>(T0 arg0, T1 arg1);
 
-    public class UnityEvent
+    /// <summary>The calls a scene or prefab file holds: a method of a behaviour by name, with an
+    /// object argument. Kept as data, Instantiate copies them and points an argument inside the
+    /// copied hierarchy at its copy.</summary>
+    public abstract class UnityEventBase
+    {
+        class PersistentCall
+        {
+            public MonoBehaviour target;
+            public string methodName;
+            public Object argument;
+        }
+
+        List<PersistentCall> persistentCalls = new List<PersistentCall>();
+
+        /// <summary>The host's side: a call as the scene file keeps it.</summary>
+        public void AddPersistentCall(MonoBehaviour target, string methodName, Object argument = null) =>
+            persistentCalls.Add(new PersistentCall { target = target, methodName = methodName, argument = argument });
+
+        protected void InvokePersistentCalls(object dynamicArgument)
+        {
+            foreach (PersistentCall call in persistentCalls.ToArray())
+                if (call.target) Messages.Invoke(call.target, call.methodName, call.argument ?? dynamicArgument);
+        }
+    }
+
+    public class UnityEvent : UnityEventBase
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
         public void RemoveListener(UnityAction call) => listeners.Remove(call);
         public void Invoke()
         {
+            InvokePersistentCalls(null);
             foreach (UnityAction call in listeners.ToArray()) call();
         }
+    }
+
+    public class UnityEvent<T0> : UnityEventBase
+    {
+        public void Invoke(T0 arg0) => InvokePersistentCalls(arg0);
     }
 }
 

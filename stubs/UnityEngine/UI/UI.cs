@@ -69,12 +69,22 @@ namespace UnityEngine.UI
 
     public class Scrollbar : Selectable
     {
+        public class ScrollEvent : UnityEvent<float> { }
+
         float scrollValue, handleSize = 0.2f;
 
+        public ScrollEvent onValueChanged { get; set; } = new ScrollEvent();
+
+        /// <summary>A change runs onValueChanged, as in the engine.</summary>
         public float value
         {
             get => scrollValue;
-            set => scrollValue = Mathf.Clamp01(value);
+            set
+            {
+                if (scrollValue == Mathf.Clamp01(value)) return;
+                scrollValue = Mathf.Clamp01(value);
+                onValueChanged.Invoke(scrollValue);
+            }
         }
 
         public float size
