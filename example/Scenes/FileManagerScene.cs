@@ -24,14 +24,14 @@ namespace Example
 
             SoundManager sound = Example.Build.Add<SoundManager>("SoundManager");
             sound.mixer = new AudioMixer("Default", "SoundOff", "MusicLowpass", "MusicLowpass2") { name = "Mixer" };
-            sound.sfxGroup = new AudioMixerGroup(sound.mixer, "SFX");
+            sound.sfxGroup = new AudioMixerGroup("SFX");
             sound.clips = new AudioClip[clipNames.Length];
             for (int i = 0; i < clipNames.Length; i++) sound.clips[i] = new AudioClip(clipNames[i]);
 
             AudioSource music = Example.Build.Add<AudioSource>("Music", sound.transform);
             music.clip = new AudioClip("Music", 120f);
             music.loop = true;
-            music.outputAudioMixerGroup = new AudioMixerGroup(sound.mixer, "Music");
+            music.outputAudioMixerGroup = new AudioMixerGroup("Music");
             sound.musicSource = music;
             music.Play(); // playOnAwake: the engine starts it with the scene
         }

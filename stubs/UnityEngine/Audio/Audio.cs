@@ -1,7 +1,7 @@
 // Stand-in of the Unity engine's audio (AudioClip, AudioSource, AudioMixer, AudioMixerSnapshot, AudioMixerGroup), written from the game's calls.
 // Nothing is heard: a source keeps its clip, settings and play state, its time computed when read
 // from the real (unscaled) time that passed, as the engine's audio ignores Time.timeScale; a
-// mixer keeps its exposed parameters and the snapshot in force.
+// mixer keeps its exposed parameters.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -136,21 +136,12 @@ namespace UnityEngine.Audio
     {
         readonly List<AudioMixerSnapshot> snapshots = new List<AudioMixerSnapshot>();
         readonly Dictionary<string, float> exposed = new Dictionary<string, float>();
-        AudioMixerSnapshot current;
-        float lastTimeToReach;
 
-        /// <summary>Stand-in for a mixer asset with these snapshots; the first is in force at the start.</summary>
+        /// <summary>Stand-in for a mixer asset with these snapshots.</summary>
         public AudioMixer(params string[] snapshotNames)
         {
             foreach (string n in snapshotNames)
-                snapshots.Add(new AudioMixerSnapshot { name = n, audioMixer = this });
-            current = snapshots.FirstOrDefault();
-        }
-
-        internal void TransitionedTo(AudioMixerSnapshot snapshot, float timeToReach)
-        {
-            current = snapshot;
-            lastTimeToReach = timeToReach;
+                snapshots.Add(new AudioMixerSnapshot { name = n });
         }
 
         public AudioMixerSnapshot FindSnapshot(string name) => snapshots.FirstOrDefault(s => s.name == name);
@@ -168,22 +159,13 @@ namespace UnityEngine.Audio
 
     public class AudioMixerSnapshot : Object
     {
-        public AudioMixer audioMixer { get; internal set; }
-
-        /// <summary>Puts this snapshot in force at once (nothing is heard, so there is no fade);
-        /// the mixer records timeToReach.</summary>
-        public void TransitionTo(float timeToReach) => audioMixer?.TransitionedTo(this, timeToReach);
+        /// <summary>Nothing is heard, so a transition changes nothing.</summary>
+        public void TransitionTo(float timeToReach) { }
     }
 
     public class AudioMixerGroup : Object
     {
         /// <summary>Stand-in for a group of a mixer asset.</summary>
-        public AudioMixerGroup(AudioMixer audioMixer, string name)
-        {
-            this.audioMixer = audioMixer;
-            this.name = name;
-        }
-
-        public AudioMixer audioMixer { get; }
+        public AudioMixerGroup(string name) { this.name = name; }
     }
 }

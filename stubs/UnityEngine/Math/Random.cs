@@ -5,8 +5,6 @@ namespace UnityEngine
     {
         private static System.Random rng = new System.Random();
 
-        public static void InitState(int seed) { rng = new System.Random(seed); }
-
         // Uniform in [0, 1], both ends included.
         public static float value => (float)(rng.NextInt64(0, (1L << 24) + 1) / (double)(1 << 24));
 

@@ -40,8 +40,6 @@ namespace UnityEngine
     public class PhysicMaterial : Object
     {
         public float dynamicFriction = 0.6f;
-        public float staticFriction = 0.6f;
-        public float bounciness;
 
         public PhysicMaterial(string name) { this.name = name; }
     }
@@ -72,12 +70,7 @@ namespace UnityEngine
                 if (owned == null || shared != owned)
                 {
                     var copy = new PhysicMaterial((shared != null ? shared.name : "Default") + " (Instance)");
-                    if (shared != null)
-                    {
-                        copy.dynamicFriction = shared.dynamicFriction;
-                        copy.staticFriction = shared.staticFriction;
-                        copy.bounciness = shared.bounciness;
-                    }
+                    if (shared != null) copy.dynamicFriction = shared.dynamicFriction;
                     shared = owned = copy;
                 }
                 return owned;

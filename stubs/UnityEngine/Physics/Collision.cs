@@ -6,14 +6,12 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         /// <summary>Points out of the other collider, towards this one.</summary>
         public Vector3 normal { get; internal set; }
-        public Collider thisCollider { get; internal set; }
         public Collider otherCollider { get; internal set; }
     }
 
     public struct RaycastHit
     {
         public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
         public float distance { get; set; }
         public Collider collider { get; internal set; }
     }

@@ -1,7 +1,7 @@
 // Stand-in of the Unity engine's joints (Joint, ConfigurableJoint, HingeJoint, JointDrive, SoftJointLimit), written from the game's calls.
 namespace UnityEngine
 {
-    public enum ConfigurableJointMotion { Locked, Limited, Free }
+    public enum ConfigurableJointMotion { Limited, Free }
 
     public struct JointDrive
     {

@@ -64,10 +64,8 @@ namespace UnityEngine
                     else lo = mid;
                 }
                 if (found && hi >= hitInfo.distance) continue;
-                Vector3 centre = origin + dir * hi;
-                Vector3 point = box.ClosestPoint(centre);
                 found = true;
-                hitInfo = new RaycastHit { point = point, normal = (centre - point).normalized, distance = hi, collider = col };
+                hitInfo = new RaycastHit { point = box.ClosestPoint(origin + dir * hi), distance = hi, collider = col };
             }
             return found;
         }

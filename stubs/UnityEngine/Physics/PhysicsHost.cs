@@ -65,8 +65,8 @@ namespace UnityEngine
         static void Collide(string message, Collider self, Collider other, Vector3 impulse, Vector3 normal, Vector3 point)
         {
             if (!self || !other || !Touching(self) || !Touching(other)) return;
-            var mine = new ContactPoint { point = point, normal = normal, thisCollider = self, otherCollider = other };
-            var theirs = new ContactPoint { point = point, normal = -normal, thisCollider = other, otherCollider = self };
+            var mine = new ContactPoint { point = point, normal = normal, otherCollider = other };
+            var theirs = new ContactPoint { point = point, normal = -normal, otherCollider = self };
             Send(self, message, Describe(other, self, impulse, new[] { mine }));
             Send(other, message, Describe(self, other, impulse, new[] { theirs }));
         }

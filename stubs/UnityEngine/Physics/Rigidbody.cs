@@ -15,12 +15,10 @@ namespace UnityEngine
         FreezeRotationX = 16,
         FreezeRotationY = 32,
         FreezeRotationZ = 64,
-        FreezePosition = FreezePositionX | FreezePositionY | FreezePositionZ,
-        FreezeRotation = FreezeRotationX | FreezeRotationY | FreezeRotationZ,
-        FreezeAll = FreezePosition | FreezeRotation
+        FreezeRotation = FreezeRotationX | FreezeRotationY | FreezeRotationZ
     }
 
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
+    public enum RigidbodyInterpolation { None }
 
     /// <summary>Keeps the body's state; forces change its velocities at once (the engine applies
     /// them in the next step, which gives the same velocities after that step). Physics.Simulate

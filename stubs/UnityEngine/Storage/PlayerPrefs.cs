@@ -1,73 +1,33 @@
 // Stand-in of the Unity engine's PlayerPrefs, written from the game's calls.
-using System;
+using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
-using Newtonsoft.Json.Linq;
 
 namespace UnityEngine
 {
-    // Kept in prefs.json under Application.persistentDataPath, written on every change.
+    // Kept in prefs.json under Application.persistentDataPath, read on every call and written on
+    // every change.
     public static class PlayerPrefs
     {
-        static readonly object gate = new object();
-        static JObject prefs;
-        static string loadedFrom;
+        static string FilePath => Path.Combine(Application.persistentDataPath, "prefs.json");
 
-        static JObject Prefs()
+        static Dictionary<string, int> Read() => File.Exists(FilePath)
+            ? JsonConvert.DeserializeObject<Dictionary<string, int>>(File.ReadAllText(FilePath))
+            : new Dictionary<string, int>();
+
+        static void Write(Dictionary<string, int> prefs) => File.WriteAllText(FilePath, JsonConvert.SerializeObject(prefs));
+
+        public static bool HasKey(string key) => Read().ContainsKey(key);
+
+        public static int GetInt(string key, int defaultValue = 0) => Read().TryGetValue(key, out int value) ? value : defaultValue;
+
+        public static void SetInt(string key, int value)
         {
-            string file = Path.Combine(Application.persistentDataPath, "prefs.json");
-            if (prefs == null || file != loadedFrom)
-            {
-                loadedFrom = file;
-                prefs = null;
-                try
-                {
-                    if (File.Exists(file))
-                    {
-                        // Strings that look like dates stay strings.
-                        using var reader = new JsonTextReader(new StringReader(File.ReadAllText(file))) { DateParseHandling = DateParseHandling.None };
-                        prefs = JObject.Load(reader);
-                    }
-                }
-                catch (Exception e) when (e is JsonException || e is IOException)
-                {
-                    Debug.LogWarning("PlayerPrefs: ignoring unreadable " + file + ": " + e.Message);
-                }
-                prefs ??= new JObject();
-            }
-            return prefs;
+            Dictionary<string, int> prefs = Read();
+            prefs[key] = value;
+            Write(prefs);
         }
 
-        static void Write()
-        {
-            string tmp = loadedFrom + ".tmp";
-            File.WriteAllText(tmp, prefs.ToString(Formatting.Indented));
-            File.Move(tmp, loadedFrom, true);
-        }
-
-        static void Set(string key, JToken value)
-        {
-            lock (gate) { Prefs()[key] = value; Write(); }
-        }
-
-        static JToken Get(string key, JTokenType type)
-        {
-            lock (gate)
-            {
-                JToken token = Prefs()[key];
-                return token != null && token.Type == type ? token : null;
-            }
-        }
-
-        public static bool HasKey(string key) { lock (gate) return Prefs().ContainsKey(key); }
-
-        public static int GetInt(string key, int defaultValue = 0) => (int?)Get(key, JTokenType.Integer) ?? defaultValue;
-
-        public static void SetInt(string key, int value) => Set(key, new JValue(value));
-
-        public static void DeleteAll()
-        {
-            lock (gate) { Prefs().RemoveAll(); Write(); }
-        }
+        public static void DeleteAll() => Write(new Dictionary<string, int>());
     }
 }
