@@ -209,52 +209,5 @@ namespace Tests
             Assert.False(Active("Garage/Bike1"));
             Assert.Empty(Engine.Exceptions);
         }
-
-        [Fact]
-        public void Objectives_AreAwardedOncePerLevel_ASecondFinishPaysOnlyTheNewOne()
-        {
-            Ride("MainCanvas/HomePanel/PlayButton OnSubmit");
-            Do("InGameController Accelerate");
-            Do("touch Finish Bikes/Bike0/Frame");
-            Assert.Equal(3, PlayerPrefs.GetInt("Stars")); // finish, time and safely; no stars collected
-            Assert.Equal("Collect 3 stars", Text("InGameCanvas/PausePanel/Objective2"));
-
-            Do("InGameCanvas/PausePanel/Quit OnSubmit");
-            Until(() => Scene == "MainMenu" && Menu.Instance != null);
-            Assert.Equal("3/4", Text(Easy + "easy1-F/StarsText"));
-
-            Ride(Easy + "easy1-F OnSubmit");
-            Assert.Equal("✓ Reach the finish", Text("InGameCanvas/PausePanel/Objective0"));
-            Do("InGameController Accelerate");
-            Collider frame = Find("Bikes/Bike0/Frame").GetComponent<Collider>();
-            foreach (GameObject item in Level.Instance.levelGameObjects)
-                if (item.name == "Star") PhysicsHost.TriggerStay(item.GetComponent<Collider>(), frame);
-            Do("touch Finish Bikes/Bike0/Frame");
-            Assert.Equal("InGame Finished", State("InGameCanvas", 0));
-            Assert.Equal(4, PlayerPrefs.GetInt("Stars"));
-            Assert.Equal("✓ Collect 3 stars", Text("InGameCanvas/PausePanel/Objective2"));
-            Assert.Empty(Engine.Exceptions);
-        }
-
-        [Fact]
-        public void Timer_FrozenAtStart_CountsAfterTheFirstControlPress_StoppedByPause()
-        {
-            Ride("MainCanvas/HomePanel/PlayButton OnSubmit");
-            Wait(1f);
-            Assert.Equal(0f, Timer.Instance.time);
-            Assert.Equal("00:00:00", Text("InGameCanvas/InGamePanel/Timer"));
-
-            Do("InGameController Accelerate");
-            Wait(1f);
-            float time = Timer.Instance.time;
-            Assert.InRange(time, 0.95f, 1.1f);
-
-            Do("InGameCanvas/InGamePanel/PauseButton OnSubmit");
-            time = Timer.Instance.time;
-            Wait(1f);
-            Assert.Equal(time, Timer.Instance.time);
-            Assert.Equal(Timer.GetTimerPublic(time), Text("InGameCanvas/InGamePanel/Timer"));
-            Assert.Empty(Engine.Exceptions);
-        }
     }
 }

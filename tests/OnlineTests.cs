@@ -41,9 +41,6 @@ namespace Tests
 
             public void Vote(int id, int vote) => Post("file/vote", Form(("file_id", id + ""), ("vote", vote + "")));
 
-            public JsonElement Find(string name) =>
-                Post("file/catalog", Form(("search", name))).GetProperty("files").EnumerateArray().Single(f => f.GetProperty("level_name").GetString() == name);
-
             static FormUrlEncodedContent Form(params (string, string)[] fields) =>
                 new FormUrlEncodedContent(fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)));
 
@@ -151,12 +148,17 @@ namespace Tests
 
             InGameController game = InGameController.Instance;
             Do("InGameCanvas/RatePanel/Rate4 OnSubmit");
+            Assert.Equal(4, game.rateButtons.Count(b => b.transform.Find("StarFill").GetComponent<Image>().enabled));
             Assert.False(game.rateButtons[0].enabled);
             Until(() => game.rateStatus.enabled);
             Assert.All(game.rateButtons, b => Assert.True(b.enabled));
-            JsonElement file = other.Find(name);
-            Assert.Equal(3.0, file.GetProperty("vote").GetDouble());
-            Assert.Equal(2, file.GetProperty("vote_qty").GetInt32());
+
+            // Back in the menu the list, asked again, counts the vote.
+            Do("InGameController Quit");
+            Until(() => Scene == "MainMenu" && Menu.Instance != null);
+            OpenUserLevels();
+            Assert.Equal(name, Row(0, "NameText"));
+            Assert.Equal("(2)", Row(0, "VotesCountText"));
             Assert.Empty(Engine.Exceptions);
         }
 

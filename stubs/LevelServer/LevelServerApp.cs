@@ -74,13 +74,12 @@ namespace LevelServer
                     if (error != 0)
                         return Reply(null, error);
                     string sid = NewSecret();
-                    var session = new Session { Uid = player.Uid, Tkn = NewSecret() };
-                    store.Sessions[sid] = session;
+                    store.Sessions.Add(sid);
                     return Reply(new Dictionary<string, object>
                     {
                         { "uid", player.Uid },
                         { "sid", sid },
-                        { "tkn", session.Tkn },
+                        { "tkn", NewSecret() },
                     });
                 }
             });
@@ -94,7 +93,7 @@ namespace LevelServer
                 string search = ((string)form["search"] ?? "").Trim();
                 lock (store)
                 {
-                    if (SessionOf(store, ctx) == null)
+                    if (!LoggedIn(store, ctx))
                         return Reply(null, 0);
                     IEnumerable<LevelFile> files = store.Files;
                     if (search.Length > 0)
@@ -128,7 +127,7 @@ namespace LevelServer
                 }
                 lock (store)
                 {
-                    if (SessionOf(store, ctx) == null)
+                    if (!LoggedIn(store, ctx))
                         return Reply(null, 0);
                     string name = ((string)form["level-name"])?.Trim();
                     if (string.IsNullOrEmpty(name))
@@ -153,7 +152,7 @@ namespace LevelServer
                 var form = await ReadForm(ctx);
                 lock (store)
                 {
-                    if (SessionOf(store, ctx) == null)
+                    if (!LoggedIn(store, ctx))
                         return Reply(null, 0);
                     int fileId;
                     if (!int.TryParse(form["file_id"], out fileId) || StringValues.IsNullOrEmpty(form["vote"]))
@@ -192,11 +191,10 @@ namespace LevelServer
             return player == null ? 2 : 0;
         }
 
-        static Session SessionOf(Store store, HttpContext ctx)
+        static bool LoggedIn(Store store, HttpContext ctx)
         {
             string sid = ctx.Request.Cookies["session"];
-            Session session;
-            return sid != null && store.Sessions.TryGetValue(sid, out session) ? session : null;
+            return sid != null && store.Sessions.Contains(sid);
         }
 
         static Dictionary<string, object> FileJson(LevelFile f)

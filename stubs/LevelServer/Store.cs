@@ -17,12 +17,6 @@ namespace LevelServer
         public string Created;
     }
 
-    public class Session
-    {
-        public int Uid;
-        public string Tkn;
-    }
-
     // Everything the server holds, in memory only: a restart forgets it.
     // Callers lock on the Store instance around every use.
     public class Store
@@ -32,6 +26,6 @@ namespace LevelServer
         public List<Player> Players = new List<Player>();
         public List<LevelFile> Files = new List<LevelFile>();
         public Dictionary<string, byte[]> FileBytes = new Dictionary<string, byte[]>(); // by filename
-        public Dictionary<string, Session> Sessions = new Dictionary<string, Session>(); // by sid
+        public HashSet<string> Sessions = new HashSet<string>(); // the sids given at login
     }
 }

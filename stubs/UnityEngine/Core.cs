@@ -226,8 +226,6 @@ namespace UnityEngine
         public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(c => c == routine);
     }
 
-    public class ScriptableObject : Object { }
-
     /// <summary>Builds prefabs: objects made inside Build are assets, outside every scene, with
     /// no lifecycle, until Instantiate copies them into the scene.</summary>
     public static class Assets

@@ -24,7 +24,7 @@ namespace UnityEngine
         public static float deltaTime { get => inFixedStep ? fixedDeltaTime : frameDelta; internal set => frameDelta = value; }
     }
 
-    public enum KeyCode { None, Escape, Space, Return }
+    public enum KeyCode { Escape }
 
     public static class Input
     {
@@ -82,7 +82,7 @@ namespace UnityEngine
         /// each wakes its own objects when it ends, as the engine does.</summary>
         static readonly Stack<List<MonoBehaviour>> deferred = new Stack<List<MonoBehaviour>>();
         static float fixedAccumulator;
-        internal static Scene DontDestroyScene = new Scene("DontDestroyOnLoad", -1);
+        internal static Scene DontDestroyScene = new Scene("DontDestroyOnLoad");
 
         /// <summary>Runs a frame: FixedUpdate steps, Update, coroutines, LateUpdate, end of frame,
         /// destroys and scene loads.</summary>
@@ -445,11 +445,9 @@ namespace UnityEngine.SceneManagement
     public class Scene
     {
         public string name { get; }
-        public int buildIndex { get; }
-        internal Scene(string name, int buildIndex)
+        internal Scene(string name)
         {
             this.name = name;
-            this.buildIndex = buildIndex;
         }
     }
 
@@ -466,7 +464,7 @@ namespace UnityEngine.SceneManagement
         /// build index order.</summary>
         public static void RegisterScene(string name, Action build) => registered.Add((name, build));
 
-        public static Scene GetActiveScene() => activeScene ?? new Scene(string.Empty, -1);
+        public static Scene GetActiveScene() => activeScene ?? new Scene(string.Empty);
 
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode = LoadSceneMode.Single) =>
             pending.Add((sceneBuildIndex, mode));
@@ -491,7 +489,7 @@ namespace UnityEngine.SceneManagement
                 var (index, mode) = pending[0];
                 pending.RemoveAt(0);
                 var (name, build) = registered[index];
-                var scene = new Scene(name, index);
+                var scene = new Scene(name);
                 if (mode == LoadSceneMode.Single)
                 {
                     foreach (GameObject go in Engine.LiveObjects())

@@ -27,7 +27,7 @@ namespace UnityEngine
     /// <summary>A clip a layer plays; the game only counts them.</summary>
     public struct AnimatorClipInfo { }
 
-    public abstract class StateMachineBehaviour : ScriptableObject
+    public abstract class StateMachineBehaviour
     {
         public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
         public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
