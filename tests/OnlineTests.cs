@@ -88,6 +88,10 @@ namespace Tests
             Until(() => List.listNew.Count > 10);
             Assert.Equal(tag + " 1", List.listNew[10].levelName);
             Assert.Equal(tag + " 0", List.listNew[11].levelName);
+            // Page 2 shows once the player drags up and down again.
+            Do("scroll MainCanvas/UserCreatedPanel/List 0.5");
+            ScrollDown();
+            Assert.Equal(List.listNew[List.listNew.Count - 1].levelName, Row(List.listNew.Count - 1, "NameText"));
 
             Do("MainCanvas/UserCreatedPanel/TopButtons/SortTopButton OnSubmit");
             Assert.Equal(tag + " 3", Row(0, "NameText"));
