@@ -81,9 +81,10 @@ namespace UnityEngine.UI
             get => scrollValue;
             set
             {
-                if (scrollValue == Mathf.Clamp01(value)) return;
-                scrollValue = Mathf.Clamp01(value);
-                onValueChanged.Invoke(scrollValue);
+                float clamped = Mathf.Clamp01(value);
+                if (clamped == scrollValue) return;
+                scrollValue = clamped;
+                onValueChanged.Invoke(clamped);
             }
         }
 
