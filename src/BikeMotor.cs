@@ -380,8 +380,9 @@ public class BikeMotor : MonoBehaviour {
                     {
                         // VelocityChange removes a fraction of velocity each step. At 15 of a
                         // maxSpeed of 30 this is (1 - 0.5) / 3, about 17%. Above maxSpeed the
-                        // divisor switches to generalSpeedLimit, which keeps the factor positive.
-                        rearWheel.AddForce(-rearWheel.velocity * (1 - (absSpeed / generalSpeedLimit)) / 3, ForceMode.VelocityChange);
+                        // divisor switches to generalSpeedLimit, and the factor is kept from going
+                        // below zero past that limit.
+                        rearWheel.AddForce(-rearWheel.velocity * Mathf.Clamp01(1 - (absSpeed / generalSpeedLimit)) / 3, ForceMode.VelocityChange);
                     }
                     else
                     {
@@ -398,7 +399,7 @@ public class BikeMotor : MonoBehaviour {
                         {
                             if (absSpeed > maxSpeed)
                             {
-                                frontWheel.AddForce(-frontWheel.velocity * (1 - (absSpeed / generalSpeedLimit)) / 3, ForceMode.VelocityChange);
+                                frontWheel.AddForce(-frontWheel.velocity * Mathf.Clamp01(1 - (absSpeed / generalSpeedLimit)) / 3, ForceMode.VelocityChange);
                             }
                             else
                             {
@@ -566,13 +567,19 @@ public class BikeMotor : MonoBehaviour {
         EventManager.StopListening("Retry", Retry);
     }
 
+    /// <summary>
+    /// A timed boost already running takes over the held boost, so no second coroutine starts.
+    /// </summary>
     public void EnableBoost()
     {
         if (!isBoostActive && boostLevel > 0)
         {
             isBoostActive = true;
-            boostCoroutine = Boost();
-            StartCoroutine(boostCoroutine);
+            if (totalBoostTime <= 0)
+            {
+                boostCoroutine = Boost();
+                StartCoroutine(boostCoroutine);
+            }
         }
     }
 
@@ -587,10 +594,14 @@ public class BikeMotor : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// A boost already running, held or timed, takes the added time, so no second coroutine starts.
+    /// </summary>
     public void InstantBoost()
     {
+        bool boosting = isBoostActive || totalBoostTime > 0;
         totalBoostTime += boostTime;
-        if (!isBoostActive)
+        if (!boosting)
         {
             boostCoroutine = Boost();
             StartCoroutine(boostCoroutine);
@@ -662,7 +673,7 @@ public class BikeMotor : MonoBehaviour {
 
     /// <summary>
     /// Runs once per physics step while timed boost remains, or while boost is held and level is
-    /// left. Timed boost only counts down while not held.
+    /// left. Timed boost only counts down while the held boost is not spending level.
     /// </summary>
     IEnumerator Boost()
     {
@@ -672,11 +683,11 @@ public class BikeMotor : MonoBehaviour {
         {
             // Pushes slightly above the frame's position.
             bikeFrame.AddForceAtPosition(bikeFrame.transform.forward * boostPower, bikeFrame.position + bikeFrame.transform.up * .1f);
-            if (isBoostActive)
+            if (isBoostActive && boostLevel > 0)
             {
                 boostLevel -= Time.fixedDeltaTime;
             }
-            if(totalBoostTime > 0 && !isBoostActive)
+            else if(totalBoostTime > 0)
             {
                 totalBoostTime -= Time.fixedDeltaTime;
             }

@@ -12,7 +12,7 @@ public class BikeTricksController : MonoBehaviour {
 
     /// <summary>
     /// Handles are kept so freeze and reset can stop the monitors; they are only assigned together,
-    /// in ToggleTricksMonitoring.
+    /// in ToggleTricksMonitoring, and a reset clears wheelieCoroutine, the one it tests.
     /// </summary>
     private Coroutine wheelieCoroutine;
     private Coroutine stoppieCoroutine;
@@ -286,6 +286,8 @@ public class BikeTricksController : MonoBehaviour {
             StopCoroutine(stoppieCoroutine);
             StopCoroutine(flipsCoroutine);
             StopCoroutine(airtimeCoroutine);
+            // Cleared so a later reset, with no monitor running, sends no second break message.
+            wheelieCoroutine = null;
             // Finish pop up messages and the trick breaks
             InGameController.Instance.TrickBreakMessage();
         }

@@ -577,7 +577,12 @@ public class InGameController : MonoBehaviour
         toCheckpointButton.SetActive(false);
         CameraFollow.Instance.ResetZoom();
 
-        Freeze();
+        // A full retry has frozen already; Freeze fires the gravity toggle event, so calling it again
+        // would flip gravity back on.
+        if (!freezed)
+        {
+            Freeze();
+        }
         EventManager.TriggerEvent("RebuildLevel");
 
         Timer.Instance.StopTimer();
@@ -594,7 +599,11 @@ public class InGameController : MonoBehaviour
         // Stars picked up since the last checkpoint are dropped, keeping only those already
         // applied.
         collectedStars = appliedStars;
-        ++retries;
+        // A full retry has just set retries to 0 and stays a clean start.
+        if (lastCheckpoint != startCheckpoint.transform)
+        {
+            ++retries;
+        }
 
         EventManager.TriggerEvent("ToCheckpoint");
         if (!inGameAnimator.GetCurrentAnimatorStateInfo(1).IsName("Empty"))
@@ -609,7 +618,11 @@ public class InGameController : MonoBehaviour
       
         SoundManager.Instance.PlaySfx("UI Click");
         CameraFollow.Instance.cameraFreezed = true;
-        Freeze();
+        // Pausing before the ride starts, or after a retry, finds the game frozen already.
+        if (!freezed)
+        {
+            Freeze();
+        }
 
         if (levelEditor == null)
         {
@@ -660,16 +673,16 @@ public class InGameController : MonoBehaviour
         levelEditor.TestingToEditor();
         ToggleGameState(GameState.Editor);
 
-        Timer.Instance.ResetTimer();
         EventManager.TriggerEvent("RebuildLevel");
         levelEditor.Init();
         if (finished)
         {
-            // A finished run's time is tagged on the recording before it stops; finished is
-            // cleared so it is tagged once.
+            // A finished run's time is tagged on the recording before it stops and the timer is
+            // reset; finished is cleared so it is tagged once.
             EveryplayController.Instance.SetData(levelNameText.text, Timer.Instance.time + string.Empty);
             finished = false;
         }
+        Timer.Instance.ResetTimer();
         EveryplayController.Instance.Stop();
         PromoRight.Instance.Hide();
     }
@@ -840,12 +853,16 @@ public class InGameController : MonoBehaviour
         CameraFollow.Instance.ResetZoom();
 
         // Freeze before RebuildLevel so the level rebuilds without running physics or the timer.
-        Freeze();
+        // A retry from the pause menu finds the game frozen already, and a second Freeze would flip
+        // the gravity toggle back.
+        if (!freezed)
+        {
+            Freeze();
+        }
         EventManager.TriggerEvent("RebuildLevel");
 
         Timer.Instance.StopTimer();        
         lastCheckpoint = startCheckpoint.transform;              
-        Timer.Instance.ResetTimer();
         breakableBones.FixBones();
 
         // A retry coming from ToCheckpoint is not from the pause menu, so no unpause animation or
@@ -877,11 +894,13 @@ public class InGameController : MonoBehaviour
         collectedStars = 0;
         retries = 0;
 
+        // A finished run's time is tagged before the timer is reset.
         if (finished)
         {
             EveryplayController.Instance.SetData(levelNameText.text, Timer.Instance.time + string.Empty);
             finished = false;
         }
+        Timer.Instance.ResetTimer();
         EveryplayController.Instance.Stop();
 
         EventManager.TriggerEvent("Retry");

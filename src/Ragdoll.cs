@@ -251,6 +251,8 @@ public class Ragdoll : MonoBehaviour
             jointIK.enabled = false;
         }
         
+        // The character body follows the frame's joint again, as set up for riding.
+        characterRigidbody.isKinematic = false;
         characterPelvisJoint.connectedBody = frame;
 
         characterCollider.enabled = true;
@@ -324,9 +326,9 @@ public class Ragdoll : MonoBehaviour
     //--------------------------------------------------------------
     void DeathSound (float hitForce) {
         float t = 1;
-        // For hit forces from 1 up to hitMax this gives hitForce / hitMax. A force of 10 with
-        // hitMax 20 gives 0.5, and random volume then scales it to 0.2..0.45.
-        t = Mathf.Clamp(t, hitForce, hitMax) / hitMax;
+        // The hit force, kept within hitMin..hitMax, over hitMax. A force of 10 with hitMax 20
+        // gives 0.5, and random volume then scales it to 0.2..0.45.
+        t = Mathf.Clamp(hitForce, hitMin, hitMax) / hitMax;
         float pitch = 1;
         if(randomizeVolume)
         {

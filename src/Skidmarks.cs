@@ -167,11 +167,17 @@ public class Skidmarks : MonoBehaviour {
 					
 				skidmarks[g].markSections.RemoveAt(0);
 				allSkidmarkSections--;
+				// The trimmed record is drawn again without its oldest section, while its ground
+				// is there.
+				if (skidmarks[g].trans != null)
+					UpdateMesh(skidmarks[g], skidmarks[g].trans);
 			} else {
-				// With two or fewer sections the whole record is dropped from the list.
+				// With two or fewer sections the whole record is dropped from the list, with its
+				// sections and the mesh object under its ground.
+				allSkidmarkSections -= skidmarks[g].markSections.Count;
+				if (skidmarks[g].trans != null)
+					Destroy(skidmarks[g].trans.Find("Skidmark").gameObject);
 				skidmarks.RemoveAt(g);
-				allSkidmarkSections--;
-				allSkidmarkSections--;
 			}
 		}
 	}

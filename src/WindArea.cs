@@ -58,7 +58,7 @@ public class WindArea : MonoBehaviour
             if(affectedColliders[i] == null ||
                 affectedColliders[i].enabled == false ||
                 affectedColliders[i].gameObject.activeInHierarchy == false ||
-                affectedColliders[i].attachedRigidbody.isKinematic == true)
+                (affectedColliders[i].attachedRigidbody != null && affectedColliders[i].attachedRigidbody.isKinematic == true))
             {
                 // Inactive or kinematic entries are dropped. Stepping i back keeps the next entry
                 // from being skipped.

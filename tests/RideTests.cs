@@ -49,6 +49,10 @@ namespace Tests
 
         static int Stars => PlayerPrefs.GetInt("Stars");
 
+        static bool HeadKinematic => Find("Bikes/Bike0/Frame/Character/Armature/Pelvis/Spine/Neck/Head").GetComponent<Rigidbody>().isKinematic;
+
+        static float TimedBoost(BikeMotor motor) => (float)typeof(BikeMotor).GetField("totalBoostTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(motor);
+
         [Fact]
         public void J10_ControlsUnfreezeStartTheTimerDriveBrakeLeanAndBoost()
         {
@@ -72,6 +76,18 @@ namespace Tests
             Do(Ctl + "ButtonUp 4");
             Assert.InRange(motor.boostLevel, boost - 0.4f, boost - 0.25f);
             Assert.True(game.frame.GetComponent<Rigidbody>().velocity.z > 15f);
+
+            // Two timed boosts run as one; held boost then spends the level first, and once that is
+            // spent the timed boost counts down again.
+            EventManager.TriggerEvent("Boost");
+            EventManager.TriggerEvent("Boost");
+            Wait(0.5f);
+            Assert.InRange(TimedBoost(motor), 5.45f, 5.55f);
+            Do(Ctl + "Boost");
+            Wait(motor.boostLevel + 0.5f);
+            Do(Ctl + "ButtonUp 4");
+            Assert.InRange(motor.boostLevel, -0.03f, 0f);
+            Assert.InRange(TimedBoost(motor), 4.9f, 5.05f);
 
             Do(Ctl + "ButtonUp 0");
             speed = rear.velocity.z;
@@ -191,6 +207,10 @@ namespace Tests
             Assert.Equal(0f, limbs.GetLayerWeight(2));
             Assert.Equal(0f, Timer.Instance.time);
             Assert.False(Find(RestartButton).activeSelf);
+            // Riding again, the head is simulated as before and the run still counts as clean.
+            Do(Ctl + "Accelerate");
+            Assert.False(bone.GetComponent<Rigidbody>().isKinematic);
+            Assert.Equal(0, game.retries);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -254,6 +274,9 @@ namespace Tests
             Do(Pause + "Retry OnSubmit");
             Assert.Equal(0f, Timer.Instance.time);
             Assert.True(!game.paused && game.freezed);
+            // Retried from the pause menu, the rider's head is simulated again once riding.
+            Do(Ctl + "Accelerate");
+            Assert.False(HeadKinematic);
 
             // easy2-D is free, easy3-A costs 2 of the 3 stars, medium1-D's 5 are too many.
             Do(PauseButton);
@@ -284,6 +307,7 @@ namespace Tests
             Assert.True(InGameController.Instance.paused);
             Do(Pause + "Continue OnSubmit");
             Do(Ctl + "Accelerate");
+            Assert.False(HeadKinematic);
             Do("hit " + Rider + " 10");
             Do(PauseButton);
             Do(Pause + "Quit OnSubmit");
