@@ -69,10 +69,15 @@ public class AdsController : MonoBehaviour {
 	
 	void ProcessJSON(string jsonString) {
 		print(jsonString);
-		JsonData jsonData = JsonMapper.ToObject(jsonString);
 		// Any value other than 0 initializes AppLovin, but only 1 makes the show methods try
-		// AppLovin before Unity Ads.
-		adsProvider = (int)jsonData["provider"];
+		// AppLovin before Unity Ads. Settings that can't be read count as a failed download.
+		try {
+			JsonData jsonData = JsonMapper.ToObject(jsonString);
+			adsProvider = (int)jsonData["provider"];
+		} catch(Exception e) {
+			adsProvider = APPLOVIN;
+			Debug.Log("ERROR: "+e.Message);
+		}
 		print("provider: "+adsProvider);
 		InitProvider();
 	}

@@ -1,6 +1,9 @@
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using UnityEngine;
 
@@ -44,7 +47,25 @@ public static class BinarySaver
     {
         using (var stream = new MemoryStream(bytes))
         {
-            return new BinaryFormatter().Deserialize(stream);
+            return new BinaryFormatter { Binder = new GameTypesBinder() }.Deserialize(stream);
+        }
+    }
+
+    /// <summary>
+    /// Level and player files hold only the game's own types and lists of them, so a file,
+    /// downloaded or not, that names any other type is refused before anything is made from it.
+    /// </summary>
+    class GameTypesBinder : SerializationBinder
+    {
+        public override Type BindToType(string assemblyName, string typeName)
+        {
+            Type type = Type.GetType(typeName + ", " + assemblyName);
+            Assembly game = typeof(BinarySaver).Assembly;
+            if (type != null && (type.Assembly == game || type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>) && type.GetGenericArguments()[0].Assembly == game))
+            {
+                return type;
+            }
+            throw new SerializationException("Not a type of the game's files: " + typeName);
         }
     }
 

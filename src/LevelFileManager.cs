@@ -151,7 +151,9 @@ public class LevelFileManager : MonoBehaviour
 		if (string.IsNullOrEmpty(this.dataRecieved.d.pass))
 		{
 			Debug.Log("Not Registered");
+			// Registration activates and logs in once it has given the pass.
 			this.PlayerRegister();
+			return;
 		}
 		else
 		{
@@ -170,7 +172,9 @@ public class LevelFileManager : MonoBehaviour
 		if (string.IsNullOrEmpty(this.dataRecieved.d.pass))
 		{
 			Debug.Log("Not Registered");
+			// Registration activates and logs in once it has given the pass.
 			this.PlayerRegister();
+			return;
 		}
 		else
 		{
@@ -190,6 +194,10 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("No Login");
 			this.PlayerLogin();
+			// The list is asked for once the login has given a session, if its tab is still shown.
+			UserLevelsList.CurrentList list = userLevelsList.currentList;
+			base.StartCoroutine(this.AfterLogin(() => { if (userLevelsList.currentList == list) LevelList(page, searchWord); }));
+			return;
 		}
 		else
 		{
@@ -222,9 +230,9 @@ public class LevelFileManager : MonoBehaviour
 		if (headers != null)
 		{
 			Debug.Log("Add Cookie to form");
-			wWWForm.headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
+			headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
 		}
-		base.StartCoroutine(this.WaitForWebRequest(url + "file/catalog?page=" + page, wWWForm, request, 0));
+		base.StartCoroutine(this.WaitForWebRequest(url + "file/catalog?page=" + page, wWWForm, request, 0, headers));
 	}
 
 	public void UploadLevel(string levelName)
@@ -233,6 +241,8 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("No Login");
 			this.PlayerLogin();
+			base.StartCoroutine(this.AfterLogin(() => UploadLevel(levelName)));
+			return;
 		}
 		else
 		{
@@ -244,14 +254,15 @@ public class LevelFileManager : MonoBehaviour
 		wWWForm.AddField("level-name", levelName);
 		wWWForm.AddField("save_as", levelName);
 		wWWForm.AddField("token", this.uploadToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
+		// Added before the headers are read, so they give the multipart content type.
+		wWWForm.AddBinaryData("new-level", binary);
 		Dictionary<string, string> headers = wWWForm.headers;
 		if (headers != null)
 		{
 			Debug.Log("Add Cookie to form");
-			wWWForm.headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
+			headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
 		}
-		wWWForm.AddBinaryData("new-level", binary);
-		base.StartCoroutine(this.WaitForWebRequest(url + "file/upload", wWWForm, "upload", 0));
+		base.StartCoroutine(this.WaitForWebRequest(url + "file/upload", wWWForm, "upload", 0, headers));
 	}
 
 	public void DownloadLevel(string link, int levelIndex, int id, string levelName, float vote, int voteCount)
@@ -272,6 +283,8 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("No Login");
 			this.PlayerLogin();
+			base.StartCoroutine(this.AfterLogin(() => VoteLevel(vote, id)));
+			return;
 		}
 		else
 		{
@@ -285,14 +298,14 @@ public class LevelFileManager : MonoBehaviour
 		if (headers != null)
 		{
 			Debug.Log("Add Cookie to form");
-			wWWForm.headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
+			headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
 		}
-		base.StartCoroutine(this.WaitForWebRequest(url + "file/vote", wWWForm, "vote", 0));
+		base.StartCoroutine(this.WaitForWebRequest(url + "file/vote", wWWForm, "vote", 0, headers));
 	}
 
 	private IEnumerator Upload(string uploadUrl, WWWForm form)
 	{
-		UnityWebRequest www = UnityWebRequest.Post(uploadUrl, form);
+		using UnityWebRequest www = UnityWebRequest.Post(uploadUrl, form);
 		yield return www.SendWebRequest();
 		if (www.isNetworkError || www.isHttpError)
 		{
@@ -316,16 +329,29 @@ public class LevelFileManager : MonoBehaviour
 					"\n"
 				});
 			}
+#if UNITY_EDITOR
 			TextEditor textEditor = new TextEditor();
 			textEditor.text = headers;
 			textEditor.SelectAll();
 			textEditor.Copy();
+#endif
 		}
 	}
 
-	private IEnumerator WaitForWebRequest(string requestUrl, WWWForm form, string request, int levelIndex = 0)
+	/// <summary>
+	/// A form's headers are a copy made on each read, so the headers to send, such as the session
+	/// cookie, are given here and set on the request.
+	/// </summary>
+	private IEnumerator WaitForWebRequest(string requestUrl, WWWForm form, string request, int levelIndex = 0, Dictionary<string, string> headers = null)
 	{
-		UnityWebRequest www = UnityWebRequest.Post(requestUrl, form);
+		using UnityWebRequest www = UnityWebRequest.Post(requestUrl, form);
+		if (headers != null)
+		{
+			foreach (KeyValuePair<string, string> header in headers)
+			{
+				www.SetRequestHeader(header.Key, header.Value);
+			}
+		}
 		yield return www.SendWebRequest();
 		if (www.isNetworkError || www.isHttpError)
 		{
@@ -336,6 +362,8 @@ public class LevelFileManager : MonoBehaviour
 				"url",
 				www.url
 			}));
+			// An offline device or a failing server is asked again only after a while.
+			yield return new WaitForSeconds(5f);
 			if (request == "register")
 			{
 				this.PlayerRegister();
@@ -354,10 +382,13 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("UnityWebRequest success:" + request);
 			string text = www.downloadHandler.text;
+#if UNITY_EDITOR
+			// Replies carry the pass and session, so only the editor copies them for debugging.
 			TextEditor textEditor = new TextEditor();
 			textEditor.text = text;
 			textEditor.SelectAll();
 			textEditor.Copy();
+#endif
 			if (request != "download")
 			{
 				LevelFileManager.ServerData tempData = new LevelFileManager.ServerData();
@@ -367,6 +398,12 @@ public class LevelFileManager : MonoBehaviour
 				}
 				catch (Exception e) {
 					Debug.Log("This damn error : " + e);
+					// A reply that is not the server's JSON ends the request as a failed one.
+					if (request == "upload")
+					{
+						LevelEditor.Instance.LevelNotUploaded();
+					}
+					yield break;
 				}
 				Debug.Log("tempData.m.e.Length = " + tempData.m.e.Length);
 				if (tempData.m.e.Length != 0)
@@ -466,6 +503,18 @@ public class LevelFileManager : MonoBehaviour
 		yield break;
 	}
 
+	/// <summary>
+	/// Runs a request that needs a session once a login has given one.
+	/// </summary>
+	private IEnumerator AfterLogin(Action request)
+	{
+		while (string.IsNullOrEmpty(this.dataRecieved.d.sid))
+		{
+			yield return null;
+		}
+		request();
+	}
+
 	private IEnumerator WaitForDownload(WWW www, string link, int levelIndex, int id, string levelName, float vote, int voteCount)
 	{
 		yield return www;
@@ -477,6 +526,8 @@ public class LevelFileManager : MonoBehaviour
 		else
 		{
 			Level.LevelClass level = (Level.LevelClass)BinarySaver.GetObject(www.bytes);
+			// The file stays inside the Download folder whatever name the level carries.
+			level.name = System.IO.Path.GetFileName(level.name);
 			this.SaveLevel(level, "Download/", string.Empty);
 			userLevelsList.DownloadFinished(levelIndex, "Download/" + level.name);
 			LevelFileManager.files file = new LevelFileManager.files();
@@ -607,7 +658,7 @@ public class LevelFileManager : MonoBehaviour
 		return result;
 	}
 
-	public static string url = "http://api.levels.example/";
+	public static string url = "https://api.levels.example/";
 
 	protected string build_token(string[] strings)
 	{

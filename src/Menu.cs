@@ -1372,6 +1372,10 @@ public class Menu : MonoBehaviour
 	/// </summary>
 	public void DownloadUserLevel (GameObject levelElement)
 	{
+		// One download at a time: the tabs stay locked until it has finished in the list it
+		// started from.
+		if (LevelFileManager.Instance.downloading)
+			return;
 		userLevelsList.Download (int.Parse (levelElement.name));
 
 		SoundManager.Instance.PlaySfx ("UI Click", 1f, 1f, 0f, false);

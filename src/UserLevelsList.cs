@@ -97,6 +97,12 @@ public class UserLevelsList : MonoBehaviour
     private int newListPage = 1;//first Page
     private int topListPage = 1;
     private int searchListPage = 1;
+    /// <summary>
+    /// Page counts, each from its own list's last response.
+    /// </summary>
+    private int newListPages;
+    private int topListPages;
+    private int searchListPages;
 
     public List<VisualListElement> visualListElements = new List<VisualListElement>();
     public List<ListElement> listNew = new List<ListElement>();
@@ -258,8 +264,7 @@ public class UserLevelsList : MonoBehaviour
         {
             if (currentList == CurrentList.New)
             {
-                // The page count checked comes from the last response, whichever list it was for.
-                if (LevelFileManager.Instance.dataRecieved.d.pages > newListPage - 1 && newPageLoaded)
+                if (newListPages > newListPage - 1 && newPageLoaded)
                 {
                     newPageLoaded = false;
                     LevelFileManager.Instance.LevelList(newListPage, string.Empty);
@@ -267,7 +272,7 @@ public class UserLevelsList : MonoBehaviour
             }
             else if (currentList == CurrentList.Top)
             {
-                if (LevelFileManager.Instance.dataRecieved.d.pages > topListPage - 1 && topPageLoaded)
+                if (topListPages > topListPage - 1 && topPageLoaded)
                 {
                     topPageLoaded = false;
                     LevelFileManager.Instance.LevelList(topListPage, string.Empty);
@@ -275,7 +280,7 @@ public class UserLevelsList : MonoBehaviour
             }
             else if (currentList == CurrentList.Search)
             {
-                if (LevelFileManager.Instance.dataRecieved.d.pages > searchListPage - 1 && searchPageLoaded)
+                if (searchListPages > searchListPage - 1 && searchPageLoaded)
                 {
                     searchPageLoaded = false;
                     LevelFileManager.Instance.LevelList(searchListPage, searchText);
@@ -535,13 +540,14 @@ public class UserLevelsList : MonoBehaviour
             }
         }
 
-        // A true loadedPage means a server page has just been added; it reopens page requests for
-        // that list and shows the total count.
+        // A true loadedPage means a server page has just been added; it keeps that list's page
+        // count, reopens page requests for it and shows the total count.
         if (loadedPage)
         {
             if (list == CurrentList.New)
             {
                 newPageLoaded = true;
+                newListPages = LevelFileManager.Instance.dataRecieved.d.pages;
                 // Only the first response sets the count used by New and Top, so the two tabs show
                 // the same total.
                 if (totalLevelsCount == 0)
@@ -552,6 +558,7 @@ public class UserLevelsList : MonoBehaviour
             else if (list == CurrentList.Top)
             {
                 topPageLoaded = true;
+                topListPages = LevelFileManager.Instance.dataRecieved.d.pages;
                 if (totalLevelsCount == 0)
                 {
                     totalLevelsCount = LevelFileManager.Instance.dataRecieved.d.count;
@@ -560,6 +567,7 @@ public class UserLevelsList : MonoBehaviour
             else if (list == CurrentList.Search)
             {
                 searchPageLoaded = true;
+                searchListPages = LevelFileManager.Instance.dataRecieved.d.pages;
                 searchLevelsCount = LevelFileManager.Instance.dataRecieved.d.count;
                 if (list == currentList)
                 {

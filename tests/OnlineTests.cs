@@ -56,15 +56,11 @@ namespace Tests
 
         static string Tag() => Guid.NewGuid().ToString("N").Substring(0, 8);
 
-        /// <summary>The User Created screen; switching tabs asks again for a list the menu's first
-        /// request (before the login) did not get.</summary>
+        /// <summary>The User Created screen; the menu's New list, asked for when the menu opens,
+        /// comes once the login has given a session.</summary>
         static void OpenUserLevels()
         {
-            Wait(1f);
             Do("MainCanvas/PlayPanel/UserCreatedButton OnSubmit");
-            Do("MainCanvas/UserCreatedPanel/TopButtons/SortTopButton OnSubmit");
-            Until(() => List.listTop.Count > 0);
-            Do("MainCanvas/UserCreatedPanel/TopButtons/SortNewButton OnSubmit");
             Until(() => List.listNew.Count > 0);
         }
 
@@ -80,6 +76,9 @@ namespace Tests
             string tag = Tag();
             int[] ids = Enumerable.Range(0, 12).Select(k => other.Upload(tag + " " + k)).ToArray();
             other.Vote(ids[3], 5);
+            // A new player's first start: the menu asks for its list before the login has answered.
+            Environment.SetEnvironmentVariable("GAME_DATA", Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString()));
+            Restart();
             OpenUserLevels();
 
             Assert.Equal(10, List.listNew.Count);
@@ -94,6 +93,7 @@ namespace Tests
             Assert.Equal(List.listNew[List.listNew.Count - 1].levelName, Row(List.listNew.Count - 1, "NameText"));
 
             Do("MainCanvas/UserCreatedPanel/TopButtons/SortTopButton OnSubmit");
+            Until(() => List.listTop.Count > 0);
             Assert.Equal(tag + " 3", Row(0, "NameText"));
             Assert.Equal("5.0", Row(0, "RatingText"));
 
@@ -103,6 +103,11 @@ namespace Tests
             Wait(0.5f);
             Assert.Equal(tag + " 7", Assert.Single(List.listSearch).levelName);
             Assert.Equal(tag + " 7", Row(0, "NameText"));
+
+            // Top keeps its own page count after the one-page search: its end asks for page 2.
+            Do("MainCanvas/UserCreatedPanel/TopButtons/SortTopButton OnSubmit");
+            ScrollDown();
+            Until(() => List.listTop.Count > 10);
             Assert.Empty(Engine.Exceptions);
         }
 
@@ -113,6 +118,7 @@ namespace Tests
             string name = "Dune " + Tag();
             int id = other.Upload(name);
             other.Vote(id, 4);
+            Restart();
             OpenUserLevels();
             Assert.Equal(name, Row(0, "NameText"));
 
@@ -140,6 +146,7 @@ namespace Tests
             string name = "Ridge " + Tag();
             int id = other.Upload(name);
             other.Vote(id, 2);
+            Restart();
             OpenUserLevels();
             Ride("Menu DownloadUserLevel @" + Rows + "0");
 

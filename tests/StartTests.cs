@@ -1,5 +1,11 @@
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
 using System.Reflection;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Example;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -8,17 +14,52 @@ namespace Tests
 {
     public class StartTests : GameTest
     {
+        static int AdsProvider => (int)typeof(AdsController).GetField("adsProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AdsController.Instance);
+
+        /// <summary>The game started again against a server on this machine that answers every
+        /// request with an error page, as HTTP 200 or 500; gives how many requests came in two seconds.</summary>
+        static int StartAgainstErrorPages(int status)
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var server = new HttpListener();
+            server.Prefixes.Add(LevelFileManager.url = "http://127.0.0.1:" + ((IPEndPoint)free.LocalEndpoint).Port + "/");
+            free.Stop();
+            server.Start();
+            Scenes.Boot();
+            int requests = 0;
+            Task<HttpListenerContext> next = server.GetContextAsync();
+            for (int frame = 0; frame < 120; frame++, Engine.Frame(), Thread.Sleep(5))
+                for (; next.IsCompleted; next = server.GetContextAsync(), requests++)
+                {
+                    next.Result.Response.StatusCode = status;
+                    next.Result.Response.OutputStream.Write(Encoding.UTF8.GetBytes("<html>Error</html>"));
+                    next.Result.Response.Close();
+                }
+            server.Stop();
+            return requests;
+        }
+
         [Fact]
         public void J1_SceneZeroRegistersLogsInAndOpensTheMenu()
         {
             LevelFileManager files = LevelFileManager.Instance;
             Assert.True(files.dataRecieved.d.uid > 0);
             Assert.True(File.Exists(files.path + "player.dat"));
-            Until(() => (int)typeof(AdsController).GetField("adsProvider", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(AdsController.Instance) == 0);
+            Until(() => AdsProvider == 0);
             Assert.Equal("MainMenu", Menu.Instance.gameObject.scene.name);
             Assert.Equal("MOTO DELIGHT (v.1.0)", Menu.Instance.appText.text);
             Assert.Equal("MainMenu ShowIn", Menu.Instance.menuAnimator.CurrentStateName(0));
+            // The replies, which carry the pass and session, are not copied to the clipboard.
+            Assert.Empty(GUIUtility.systemCopyBuffer);
             Assert.Empty(Engine.Exceptions);
+
+            // Error pages: unreadable settings choose AppLovin, an unreadable login reply ends that
+            // request, and failed requests are asked again only after a while.
+            Assert.Equal(3, StartAgainstErrorPages(200));
+            Assert.Equal(1, AdsProvider);
+            Assert.Empty(Engine.Exceptions);
+            Assert.Equal(3, StartAgainstErrorPages(500));
         }
 
         [Fact]

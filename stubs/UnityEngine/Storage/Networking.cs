@@ -30,7 +30,7 @@ namespace UnityEngine.Networking
     }
 
     // Runs on a shared HttpClient on the thread pool; the results are set before isDone.
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         // Cookies are sent exactly as the caller's "Cookie" header gives them.
         static readonly HttpClient client = new HttpClient(new SocketsHttpHandler { UseCookies = false });
@@ -61,6 +61,13 @@ namespace UnityEngine.Networking
         }
 
         public void SetRequestHeader(string name, string value) => requestHeaders[name] = value;
+
+        // Lets go of the request's body and received data.
+        public void Dispose()
+        {
+            body = null;
+            downloadHandler.data = null;
+        }
 
         // Null until a response arrived.
         public Dictionary<string, string> GetResponseHeaders() =>

@@ -16,8 +16,8 @@ namespace UnityEngine
         readonly string boundary = "----UnityFormBoundary" + Guid.NewGuid().ToString("N");
         bool containsFiles;
 
-        // Extra request headers (e.g. "Cookie") that UnityWebRequest.Post copies into the request.
-        public Dictionary<string, string> headers { get; } = new Dictionary<string, string>();
+        // The headers for posting the form, made anew on each read: a header added to the copy is not sent.
+        public Dictionary<string, string> headers => new Dictionary<string, string> { { "Content-Type", contentType } };
 
         public void AddField(string fieldName, string value) =>
             fields.Add(new Field { name = fieldName, data = Encoding.UTF8.GetBytes(value ?? "") });
