@@ -182,9 +182,8 @@ public class Level : MonoBehaviour
                         levelEditor.UpdateMinimap();
                     }
 					
-                    // This break leaves only the inner loop; the outer loop continues, so a name
-                    // in two categories creates two objects.
-                    break;
+                    // Only the first match is created, even for a name in two categories.
+                    return;
                 }
             }
         }

@@ -88,6 +88,13 @@ public class LevelsEditorList : MonoBehaviour
 	{
 		LevelFileManager.Instance.DeleteLevel(t.name);
 
+		// The cards after it move one place left, so no gap stays and the next card added goes
+		// after the last one.
+		foreach (Transform element in content)
+		{
+			if (element.localPosition.x > t.localPosition.x)
+				element.localPosition -= new Vector3(elementPrefab.rect.width, 0, 0);
+		}
 		Destroy(t.gameObject);
 		// Runs before the decrement, so the width drops to exactly one element less than before.
 		content.offsetMax = new Vector2(levelsCount * elementPrefab.rect.width, content.offsetMax.y); // Shrink content width by one element

@@ -1257,9 +1257,30 @@ public class Menu : MonoBehaviour
 			levelList.UpdateAllElements ();
 		SetUpItems ();
 
-		// After DeleteAll and SetUpItems, every "Current" key is 0. Only the helmet and bike
-		// meshes are swapped back here, and each one sets customizationState first so SwitchItem
-		// takes the right branch.
+		// After DeleteAll and SetUpItems, every "Current" key is 0. Every bike shows its saved
+		// wheels again, and the body, helmet and bike meshes are swapped back, each one setting
+		// customizationState first so SwitchItem takes the right branch.
+		for (int i = 0; i < bikes.Count; i++)
+		{
+			foreach (Transform wheelsPart in bikes[i].currentItemParts)
+				wheelsPart.gameObject.SetActive (false);
+			bikes[i].itemPartsIndex = PlayerPrefs.GetInt (i + "CurrentWheels");
+			bikes[i].currentItemParts = bikes[i].itemParts[bikes[i].itemPartsIndex].items;
+			foreach (Transform wheelsPart in bikes[i].currentItemParts)
+				wheelsPart.gameObject.SetActive (true);
+		}
+		customizationState = CustomizationState.UpperBody;
+		int currentUpBodyIndex = PlayerPrefs.GetInt ("CurrentUpBody");
+		if (currentUpBodyIndex != upBodyIndex) {
+			upBodyIndex = currentUpBodyIndex;
+			matPropertyCoroutine = StartCoroutine (SwitchItem (upBodyIndex));
+		}
+		customizationState = CustomizationState.LowerBody;
+		int currentLowBodyIndex = PlayerPrefs.GetInt ("CurrentLowBody");
+		if (currentLowBodyIndex != lowBodyIndex) {
+			lowBodyIndex = currentLowBodyIndex;
+			matPropertyCoroutine = StartCoroutine (SwitchItem (lowBodyIndex));
+		}
 		customizationState = CustomizationState.Helmet;
 		int currentHelmetIndex = PlayerPrefs.GetInt ("CurrentHelmet");
 		if (currentHelmetIndex != helmetIndex) {

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -51,12 +52,24 @@ namespace Tests
             Assert.True(Shown(List + forest + ".lvl/Forest"));
             Assert.False(Shown(List + forest + ".lvl/Desert"));
 
+            // A second level, whose name puts its card after the first; deleting the first card
+            // moves it into that place.
+            AddLevel();
+            Find("EditorCanvas/EditorPanel/LevelNameInputField").GetComponent<InputField>().text = "Zed";
+            Do(Buttons + "Rename OnSubmit");
+            Do("InGameController Quit");
+            Opened("MainMenu");
+            Transform content = Find(List.TrimEnd('/')).transform, zed = content.Cast<Transform>().Single(c => c.name.StartsWith("Zed"));
+            Vector3 first = Find(List + forest + ".lvl").transform.localPosition;
+            Assert.True(zed.localPosition.x > first.x);
+
             Do(List + forest + ".lvl/DeleteButton OnSubmit");
             Assert.Equal("MainMenu Editor Delete", Menu.Instance.menuAnimator.CurrentStateName(0));
             Assert.True(File.Exists(LevelFile(forest)));
             Do("MainCanvas/DeletePanel/YesButton OnSubmit");
             Assert.False(File.Exists(LevelFile(forest)));
-            Assert.Equal(1, Find(List.TrimEnd('/')).transform.childCount);
+            Assert.Equal(2, content.childCount);
+            Assert.Equal(first, zed.localPosition);
             Assert.Empty(Engine.Exceptions);
         }
 
