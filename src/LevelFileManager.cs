@@ -140,10 +140,10 @@ public class LevelFileManager : MonoBehaviour
 	public void PlayerRegister()
 	{
 		Debug.Log("Register new player");
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("device-id", SystemInfo.deviceUniqueIdentifier);
-		wWWForm.AddField("token", this.registerToken(SystemInfo.deviceUniqueIdentifier));
-		base.StartCoroutine(this.WaitForWebRequest(url + "player/register", wWWForm, "register", 0));
+		WWWForm form = new WWWForm();
+		form.AddField("device-id", SystemInfo.deviceUniqueIdentifier);
+		form.AddField("token", this.registerToken(SystemInfo.deviceUniqueIdentifier));
+		base.StartCoroutine(this.WaitForWebRequest(url + "player/register", form, "register", 0));
 	}
 
 	public void PlayerActivate()
@@ -159,12 +159,12 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("Activate player");
 		}
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("device-id", SystemInfo.deviceUniqueIdentifier);
-		wWWForm.AddField("token", this.activateToken(string.Concat(this.dataRecieved.d.uid, string.Empty), this.dataRecieved.d.pass, SystemInfo.deviceUniqueIdentifier));
-		wWWForm.AddField("uid", this.dataRecieved.d.uid);
-		wWWForm.AddField("pass", this.dataRecieved.d.pass);
-		base.StartCoroutine(this.WaitForWebRequest(url + "player/activate", wWWForm, "activate", 0));
+		WWWForm form = new WWWForm();
+		form.AddField("device-id", SystemInfo.deviceUniqueIdentifier);
+		form.AddField("token", this.activateToken(string.Concat(this.dataRecieved.d.uid, string.Empty), this.dataRecieved.d.pass, SystemInfo.deviceUniqueIdentifier));
+		form.AddField("uid", this.dataRecieved.d.uid);
+		form.AddField("pass", this.dataRecieved.d.pass);
+		base.StartCoroutine(this.WaitForWebRequest(url + "player/activate", form, "activate", 0));
 	}
 
 	public void PlayerLogin()
@@ -180,11 +180,11 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("Login player");
 		}
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("token", this.loginToken(string.Concat(this.dataRecieved.d.uid, string.Empty), this.dataRecieved.d.pass));
-		wWWForm.AddField("uid", this.dataRecieved.d.uid);
-		wWWForm.AddField("pass", this.dataRecieved.d.pass);
-		base.StartCoroutine(this.WaitForWebRequest(url + "player/login", wWWForm, "login", 0));
+		WWWForm form = new WWWForm();
+		form.AddField("token", this.loginToken(string.Concat(this.dataRecieved.d.uid, string.Empty), this.dataRecieved.d.pass));
+		form.AddField("uid", this.dataRecieved.d.uid);
+		form.AddField("pass", this.dataRecieved.d.pass);
+		base.StartCoroutine(this.WaitForWebRequest(url + "player/login", form, "login", 0));
 	}
 
 	public void LevelList(int page = 1, string searchWord = "")
@@ -205,34 +205,34 @@ public class LevelFileManager : MonoBehaviour
 		}
 		userLevelsList.NextPage();
 
-		WWWForm wWWForm = new WWWForm();
+		WWWForm form = new WWWForm();
 		string request = string.Empty;
 		if (userLevelsList.currentList == UserLevelsList.CurrentList.New)
 		{
-			wWWForm.AddField("token", this.listToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
-			wWWForm.AddField("order_by[1][created]", "desc");
+			form.AddField("token", this.listToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
+			form.AddField("order_by[1][created]", "desc");
 			request = "list1";
 		}
 		else if (userLevelsList.currentList == UserLevelsList.CurrentList.Top)
 		{
-			wWWForm.AddField("token", this.listToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
-			wWWForm.AddField("order_by[3][vote]", "desc");
+			form.AddField("token", this.listToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
+			form.AddField("order_by[3][vote]", "desc");
 			request = "list2";
 		}
 		else if (userLevelsList.currentList == UserLevelsList.CurrentList.Search)
 		{
-			wWWForm.AddField("token", this.listToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
-			wWWForm.AddField("order_by[3][vote]", "desc");
-			wWWForm.AddField("search", searchWord.Trim());
+			form.AddField("token", this.listToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
+			form.AddField("order_by[3][vote]", "desc");
+			form.AddField("search", searchWord.Trim());
 			request = "list3";
 		}
-		Dictionary<string, string> headers = wWWForm.headers;
+		Dictionary<string, string> headers = form.headers;
 		if (headers != null)
 		{
 			Debug.Log("Add Cookie to form");
 			headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
 		}
-		base.StartCoroutine(this.WaitForWebRequest(url + "file/catalog?page=" + page, wWWForm, request, 0, headers));
+		base.StartCoroutine(this.WaitForWebRequest(url + "file/catalog?page=" + page, form, request, 0, headers));
 	}
 
 	public void UploadLevel(string levelName)
@@ -249,20 +249,20 @@ public class LevelFileManager : MonoBehaviour
 			Debug.Log("Uploading level");
 		}
 		byte[] binary = BinarySaver.GetBinary(Level.Instance.level);
-		WWWForm wWWForm = new WWWForm();
+		WWWForm form = new WWWForm();
 		Debug.Log("Bytes len: " + binary.Length);
-		wWWForm.AddField("level-name", levelName);
-		wWWForm.AddField("save_as", levelName);
-		wWWForm.AddField("token", this.uploadToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
+		form.AddField("level-name", levelName);
+		form.AddField("save_as", levelName);
+		form.AddField("token", this.uploadToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty)));
 		// Added before the headers are read, so they give the multipart content type.
-		wWWForm.AddBinaryData("new-level", binary);
-		Dictionary<string, string> headers = wWWForm.headers;
+		form.AddBinaryData("new-level", binary);
+		Dictionary<string, string> headers = form.headers;
 		if (headers != null)
 		{
 			Debug.Log("Add Cookie to form");
 			headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
 		}
-		base.StartCoroutine(this.WaitForWebRequest(url + "file/upload", wWWForm, "upload", 0, headers));
+		base.StartCoroutine(this.WaitForWebRequest(url + "file/upload", form, "upload", 0, headers));
 	}
 
 	public void DownloadLevel(string link, int levelIndex, int id, string levelName, float vote, int voteCount)
@@ -290,17 +290,17 @@ public class LevelFileManager : MonoBehaviour
 		{
 			Debug.Log("Voting level");
 		}
-		WWWForm wWWForm = new WWWForm();
-		wWWForm.AddField("token", this.voteToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty), string.Concat(id, string.Empty), string.Concat(vote, string.Empty)));
-		wWWForm.AddField("vote", vote);
-		wWWForm.AddField("file_id", id);
-		Dictionary<string, string> headers = wWWForm.headers;
+		WWWForm form = new WWWForm();
+		form.AddField("token", this.voteToken(this.dataRecieved.d.tkn, string.Concat(this.dataRecieved.d.uid, string.Empty), string.Concat(id, string.Empty), string.Concat(vote, string.Empty)));
+		form.AddField("vote", vote);
+		form.AddField("file_id", id);
+		Dictionary<string, string> headers = form.headers;
 		if (headers != null)
 		{
 			Debug.Log("Add Cookie to form");
 			headers.Add("Cookie", "session=" + this.dataRecieved.d.sid);
 		}
-		base.StartCoroutine(this.WaitForWebRequest(url + "file/vote", wWWForm, "vote", 0, headers));
+		base.StartCoroutine(this.WaitForWebRequest(url + "file/vote", form, "vote", 0, headers));
 	}
 
 	private IEnumerator Upload(string uploadUrl, WWWForm form)
@@ -319,10 +319,9 @@ public class LevelFileManager : MonoBehaviour
 			foreach (KeyValuePair<string, string> keyValuePair in responseHeaders)
 			{
 				Debug.Log(keyValuePair.Key + " = " + keyValuePair.Value);
-				string text = headers;
 				headers = string.Concat(new string[]
 				{
-					text,
+					headers,
 					keyValuePair.Key,
 					" = ",
 					keyValuePair.Value,
@@ -484,8 +483,7 @@ public class LevelFileManager : MonoBehaviour
 				userLevelsList.UpdateList(UserLevelsList.CurrentList.Search, true);
 				yield break;
 			case "upload":
-				ServerData serverData = new ServerData();
-				serverData = JsonUtility.FromJson<ServerData>(text);
+				ServerData serverData = JsonUtility.FromJson<ServerData>(text);
 				if (serverData.m.e.Length == 0)
 				{
 					LevelEditor.Instance.LevelUploaded();
@@ -579,12 +577,12 @@ public class LevelFileManager : MonoBehaviour
 		}
 		else
 		{
-			string text = this.path;
+			string directory = this.path;
 			if (!string.IsNullOrEmpty(folder))
 			{
-				text += folder;
+				directory += folder;
 			}
-			BinarySaver.Save(level, text + level.name + ".lvl");
+			BinarySaver.Save(level, directory + level.name + ".lvl");
 			Debug.Log("Level : '" + level.name + ".lvl' saved.");
 		}
 	}
@@ -614,8 +612,8 @@ public class LevelFileManager : MonoBehaviour
 	{
 		var level = (Level.LevelClass)BinarySaver.LoadResources("Levels/Def/default");
 		Debug.Log("Default Level Loaded");
-		string name = this.GetLevelLocationCode(level);
-		level.name = string.Format("-{0:yyyyMMddhhmmsstt}", DateTime.Now) + name;
+		string locationCode = this.GetLevelLocationCode(level);
+		level.name = string.Format("-{0:yyyyMMddhhmmsstt}", DateTime.Now) + locationCode;
 		this.SaveLevel(level);
 		return level.name;
 	}
@@ -663,9 +661,9 @@ public class LevelFileManager : MonoBehaviour
 	protected string build_token(string[] strings)
 	{
 		string text = string.Join(this.PRIVATE_KEY, strings);
-		foreach (string text2 in strings)
+		foreach (string part in strings)
 		{
-			text = ComputeHashNoSalt(text + text2 + this.PRIVATE_KEY, new SHA512Managed());
+			text = ComputeHashNoSalt(text + part + this.PRIVATE_KEY, new SHA512Managed());
 		}
 		text = ComputeHashNoSalt(text + ComputeHashNoSalt(text, new MD5CryptoServiceProvider()), new SHA512Managed());
 		text = ComputeHashNoSalt(text + this.PRIVATE_KEY, new SHA512Managed());
@@ -758,23 +756,23 @@ public class LevelFileManager : MonoBehaviour
 	public static string ComputeHash(string input, HashAlgorithm algorithm, byte[] salt)
 	{
 		byte[] bytes = Encoding.UTF8.GetBytes(input);
-		byte[] array = new byte[salt.Length + bytes.Length];
-		salt.CopyTo(array, 0);
-		bytes.CopyTo(array, salt.Length);
-		byte[] array2 = algorithm.ComputeHash(array);
-		return BitConverter.ToString(array2).Replace("-", string.Empty).ToLower();
+		byte[] saltedInput = new byte[salt.Length + bytes.Length];
+		salt.CopyTo(saltedInput, 0);
+		bytes.CopyTo(saltedInput, salt.Length);
+		byte[] hash = algorithm.ComputeHash(saltedInput);
+		return BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
 	}
 
 	public static string ComputeHashNoSalt(string input, HashAlgorithm algorithm)
 	{
 		byte[] bytes = Encoding.UTF8.GetBytes(input);
-		byte[] array = algorithm.ComputeHash(bytes);
-		return BitConverter.ToString(array).Replace("-", string.Empty).ToLower();
+		byte[] hash = algorithm.ComputeHash(bytes);
+		return BitConverter.ToString(hash).Replace("-", string.Empty).ToLower();
 	}
 
 	public static string ComputeHashNoSalt(byte[] input, HashAlgorithm algorithm)
 	{
-		byte[] array = algorithm.ComputeHash(input);
-		return BitConverter.ToString(array);
+		byte[] hash = algorithm.ComputeHash(input);
+		return BitConverter.ToString(hash);
 	}
 }

@@ -355,17 +355,17 @@ public class UserLevelsList : MonoBehaviour
     /// </summary>
     public void AddElement(CurrentList list, int id, string levelName, float vote, int voteCount, string link, string date, string fileName = "", float time = 0f)
     {
-        string bT;
+        string bestTime;
         if (time != 0f)
         {
-            bT = Timer.GetTimerPublic(time);
+            bestTime = Timer.GetTimerPublic(time);
         }
         else
         {
-            bT = "--:--:--";
+            bestTime = "--:--:--";
         }
 
-        ListElement newElement = new ListElement(GetCurrentList(list).Count + 1, id, levelName, vote, voteCount, link, fileName, bT, date);
+        ListElement newElement = new ListElement(GetCurrentList(list).Count + 1, id, levelName, vote, voteCount, link, fileName, bestTime, date);
 
         if (list == CurrentList.Favourite)
         {
