@@ -230,9 +230,9 @@ public class BikeMotor : MonoBehaviour {
 
         // Pelvis lean grows as the rider slides from local z -0.25. For example, z -0.24 gives 50
         // + 0.15 * 0.01 / 0.002 = 50.75 degrees, and the result is clamped to mid..high lean.
-        var pelvisL = pelvisMidLean + 0.15f * Mathf.Abs(distanceLoss) / 0.002f;
+        var pelvisLean = pelvisMidLean + 0.15f * Mathf.Abs(distanceLoss) / 0.002f;
 
-        pelvis.localRotation = Quaternion.Euler(Mathf.Clamp(pelvisL, pelvisMidLean, pelvisHighLean), 0.0f, 0.0f) * Quaternion.Euler(90.0f, 90.0f, 0f);
+        pelvis.localRotation = Quaternion.Euler(Mathf.Clamp(pelvisLean, pelvisMidLean, pelvisHighLean), 0.0f, 0.0f) * Quaternion.Euler(90.0f, 90.0f, 0f);
         // Zeroed every frame so the bicycle sway offset never accumulates.
         pelvis.localPosition = Vector3.zero;
 
@@ -241,7 +241,7 @@ public class BikeMotor : MonoBehaviour {
             // Maps the chain wheel's angle (atan2 in degrees over 180) to 0..1; for example,
             // forward pointing straight down (z 0, y -1) gives 180/180 = 1. SmoothStep eases this
             // before it drives the rider's sway.
-            float pick = Mathf.Abs(Mathf.Atan2(chainWheel.forward.z, chainWheel.forward.y) * 57.29578f / 180f);
+            float pick = Mathf.Abs(Mathf.Atan2(chainWheel.forward.z, chainWheel.forward.y) * Mathf.Rad2Deg / 180f);
             pick = Mathf.SmoothStep(0, 1, pick);
             pelvis.localRotation = Quaternion.Slerp(pelvis.localRotation * Quaternion.Euler(jiggleAngle / 2 * Vector3.forward),
                                                     pelvis.localRotation * Quaternion.Euler(-jiggleAngle / 2 * Vector3.forward), pick);

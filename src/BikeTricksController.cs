@@ -205,7 +205,7 @@ public class BikeTricksController : MonoBehaviour {
     /// <summary>
     /// Monitors Just long jump (airtime)
     /// </summary>
-    private IEnumerator Frontflip() {
+    private IEnumerator Airtime() {
         float enterTimer = 0;        
         
         float trickTime = 0;
@@ -274,7 +274,7 @@ public class BikeTricksController : MonoBehaviour {
                 wheelieCoroutine = StartCoroutine(Wheelie());
                 stoppieCoroutine = StartCoroutine(Stoppie());
                 flipsCoroutine = StartCoroutine(Flips());
-                airtimeCoroutine = StartCoroutine(Frontflip());
+                airtimeCoroutine = StartCoroutine(Airtime());
             }
         }
     }

@@ -135,13 +135,13 @@ public class Skidmarks : MonoBehaviour {
 		skidmarks[g].markSections.Add(new markSection());
 		allSkidmarkSections++;
 
-		markSection m2 = skidmarks[g].markSections[skidmarks[g].markSections.Count - 1];
-		m2.pos = pos + normal * groundOffset;
-		m2.color = new Color(1, 1, 1, intensity);
-		m2.time = Time.time;
+		markSection section = skidmarks[g].markSections[skidmarks[g].markSections.Count - 1];
+		section.pos = pos + normal * groundOffset;
+		section.color = new Color(1, 1, 1, intensity);
+		section.time = Time.time;
 		// Perpendicular to travel along the ground, half the strip width: markWidth 0.2 gives a
 		// strip 0.4 wide.
-		m2.xDir = Vector3.Cross(direction, normal).normalized * markWidth;
+		section.xDir = Vector3.Cross(direction, normal).normalized * markWidth;
 
 		UpdateMesh(skidmarks[g], ground);
 
