@@ -56,10 +56,9 @@ public class BreakableBones : MonoBehaviour {
 			}
 		}
 
-		float volume = 1;
 		// Force, kept within hitMin..hitMax, over hitMax: 10 of 20 gives 0.5, then randomizing by
 		// 0.4–0.9 gives 0.2–0.45.
-		volume = Mathf.Clamp(force, hitMin, hitMax) / hitMax;
+		float volume = Mathf.Clamp(force, hitMin, hitMax) / hitMax;
 
 		float pitch = 1;
 

@@ -49,8 +49,8 @@ public class CharacterPhysicController : MonoBehaviour
             // Blends toward torque * 10, so the target runs from 0 to -10. The step is
             // fixedDeltaTime * (2 + torque): with torque -1 and 0.02 it is 0.02, with torque 0 it
             // is 0.04, so harder braking eases in more slowly.
-            float newX = Mathf.Lerp(headJoint.targetAngularVelocity.y, (torque * 10), Time.fixedDeltaTime * (2 + torque));
-            headJoint.targetAngularVelocity = new Vector3(0, (newX), 0);
+            float newY = Mathf.Lerp(headJoint.targetAngularVelocity.y, (torque * 10), Time.fixedDeltaTime * (2 + torque));
+            headJoint.targetAngularVelocity = new Vector3(0, (newY), 0);
 
         }
         else
@@ -152,12 +152,12 @@ public class CharacterPhysicController : MonoBehaviour
     }
     JointDrive ChangeJointDrive(float spring, float damper, float force)
     {
-        JointDrive xDrive = new JointDrive();
-        xDrive.positionSpring = spring;
-        xDrive.positionDamper = damper;
-        xDrive.maximumForce = force;
+        JointDrive drive = new JointDrive();
+        drive.positionSpring = spring;
+        drive.positionDamper = damper;
+        drive.maximumForce = force;
 
-        return xDrive;
+        return drive;
     }
 
     public void SetLegsUp(float weight)

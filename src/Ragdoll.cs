@@ -137,9 +137,7 @@ public class Ragdoll : MonoBehaviour
         frame = Bike.transform.Find("Frame").GetComponent<Rigidbody>();
         pelvis = frame.transform.Find("Character/Armature/Pelvis").gameObject;
         
-		    iks = new IK[0];
         iks = GetComponentsInChildren<IK>();
-        physicIKs = new ConfigurableJointIK[0];
         physicIKs = GetComponentsInChildren<ConfigurableJointIK>();
         
         pelvisRigidbody = pelvis.GetComponent<Rigidbody> ();
@@ -325,14 +323,13 @@ public class Ragdoll : MonoBehaviour
     }
     //--------------------------------------------------------------
     void DeathSound (float hitForce) {
-        float t = 1;
         // The hit force, kept within hitMin..hitMax, over hitMax. A force of 10 with hitMax 20
         // gives 0.5, and random volume then scales it to 0.2..0.45.
-        t = Mathf.Clamp(hitForce, hitMin, hitMax) / hitMax;
+        float volume = Mathf.Clamp(hitForce, hitMin, hitMax) / hitMax;
         float pitch = 1;
         if(randomizeVolume)
         {
-            t = t * Random.Range(volumeMin, volumeMax);
+            volume = volume * Random.Range(volumeMin, volumeMax);
         }
         if(randomizePitch)
         {
@@ -343,7 +340,7 @@ public class Ragdoll : MonoBehaviour
         if (hitSounds.Count > 0)
         {
             int rnd = Random.Range(0, hitSounds.Count);
-            SoundManager.Instance.PlaySfxAtPosition(hitSounds[rnd], Vector3.zero, transform, true, t, false, 0, pitch, true, 1);
+            SoundManager.Instance.PlaySfxAtPosition(hitSounds[rnd], Vector3.zero, transform, true, volume, false, 0, pitch, true, 1);
         }
     }
     //--------------------------------------------------------------
