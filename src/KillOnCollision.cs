@@ -15,11 +15,11 @@ public class KillOnCollision : MonoBehaviour
     {
         // A true value here means the hit is ignored. For All it is cleared at once, so every hit
         // on a masked layer counts.
-        bool killOk = true;
+        bool ignoreHit = true;
 
         if (direction == KillDirection.All)
         {
-            killOk = false;
+            ignoreHit = false;
         }
         else
         {
@@ -36,28 +36,28 @@ public class KillOnCollision : MonoBehaviour
                 // Top kills when any contact has local y below zero.
                 if (direction == KillDirection.Top && inverse.y < 0)
                 {
-                    killOk = false;
+                    ignoreHit = false;
                     break;
                 }
 				else if (direction == KillDirection.Bot && inverse.y > 0)
                 {
-                    killOk = false;
+                    ignoreHit = false;
                     break;
                 }
                 else if (direction == KillDirection.Left && inverse.x > 0)
                 {
-                    killOk = false;
+                    ignoreHit = false;
                     break;
                 }
                 else if (direction == KillDirection.Right && inverse.x < 0)
                 {
-                    killOk = false;
+                    ignoreHit = false;
                     break;
                 }
             }
         }
 
-        if (killOk == true)
+        if (ignoreHit == true)
             return;
 
         // checks if object or colliding with player/bike

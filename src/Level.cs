@@ -239,24 +239,24 @@ public class Level : MonoBehaviour
         level.levelLocation = location;
 
         foreach (var item in levelLocations) { item.SetActive(false); }
-        string s = string.Empty;
+        string newLevelName = string.Empty;
         if (!string.IsNullOrEmpty(level.name))
         {
             // Drops the last character of the name, the one-letter location suffix, before the new
             // suffix is appended; for example "Jump-3D" becomes "Jump-3" and then "Jump-3A".
-            s = level.name.Remove(level.name.Length - 1);
+            newLevelName = level.name.Remove(level.name.Length - 1);
         }
         switch (level.levelLocation)
         {
-            case LevelLocation.Desert: levelLocations[0].SetActive(true); s += "D"; break;
-            case LevelLocation.Arctic: levelLocations[1].SetActive(true); s += "A"; break;
-            case LevelLocation.Forest: levelLocations[2].SetActive(true); s += "F"; break;
+            case LevelLocation.Desert: levelLocations[0].SetActive(true); newLevelName += "D"; break;
+            case LevelLocation.Arctic: levelLocations[1].SetActive(true); newLevelName += "A"; break;
+            case LevelLocation.Forest: levelLocations[2].SetActive(true); newLevelName += "F"; break;
         }
 
         // The stored file is renamed from the old name before level.name is updated, since the old
         // name is still needed for the lookup.
-        LevelFileManager.Instance.ChangeLevelName(level.name, s);
-        level.name = s;
+        LevelFileManager.Instance.ChangeLevelName(level.name, newLevelName);
+        level.name = newLevelName;
         SaveLevelToFile();
     }
 
@@ -266,9 +266,9 @@ public class Level : MonoBehaviour
         // with "Jump-3D" and "Loop", the result is "Loop-3D". The name must contain a hyphen.
         int lineIndex = level.name.IndexOf("-");
 
-        string s = newName + level.name.Remove(0, lineIndex);
-        LevelFileManager.Instance.ChangeLevelName(level.name, s);
-        level.name = s;
+        string newLevelName = newName + level.name.Remove(0, lineIndex);
+        LevelFileManager.Instance.ChangeLevelName(level.name, newLevelName);
+        level.name = newLevelName;
         SaveLevelToFile();
     }
 
@@ -297,8 +297,8 @@ public class Level : MonoBehaviour
 
         foreach (var item in levelGameObjects)
         {
-            string n = item.name;
-            if (n == "Star")
+            string objName = item.name;
+            if (objName == "Star")
             {
                 starsCount++;
             }
@@ -306,7 +306,7 @@ public class Level : MonoBehaviour
             MyQuaternion objRot = QuaternionToMyQuaternion(item.transform.rotation);
             LevelObjectSettings objSettings = item.GetComponent<LevelObjectSettings>();
 
-            level.levelObjects.Add(new LevelObject(n, objPos, objRot, objSettings.gravity, objSettings.rotationY, objSettings.type));
+            level.levelObjects.Add(new LevelObject(objName, objPos, objRot, objSettings.gravity, objSettings.rotationY, objSettings.type));
         }
 
     }
@@ -325,18 +325,18 @@ public class Level : MonoBehaviour
         bikes.position = MyVectorToVector3(level.bikePos);
         bikes.rotation = MyQuaternionToQuaternion(level.bikeRot);
 
-        LevelObjectSettings ss = bikes.GetComponent<LevelObjectSettings>();
+        LevelObjectSettings bikeSettings = bikes.GetComponent<LevelObjectSettings>();
         // Start positions are stored so objects can be reset to where the level placed them.
-        ss.startLocalPosition = bikes.position;
-        ss.startLocalRotation = bikes.rotation;
+        bikeSettings.startLocalPosition = bikes.position;
+        bikeSettings.startLocalRotation = bikes.rotation;
         
 
         finish.position = MyVectorToVector3(level.finishPos);
         finish.rotation = MyQuaternionToQuaternion(level.finishRot);
 
-        LevelObjectSettings fs = finish.GetComponent<LevelObjectSettings>();
-        fs.startLocalPosition = finish.position;
-        fs.startLocalRotation = finish.rotation;
+        LevelObjectSettings finishSettings = finish.GetComponent<LevelObjectSettings>();
+        finishSettings.startLocalPosition = finish.position;
+        finishSettings.startLocalRotation = finish.rotation;
 
         Camera.main.transform.position = MyVectorToVector3(level.editorCameraPos);
 

@@ -17,8 +17,8 @@ public class LevelsEditorList : MonoBehaviour
 		levelsCount = content.childCount - 1;
 
 		// Get all level names in levels directory
-		List<string> l = LevelFileManager.Instance.GetLevelsInDirectory();
-		foreach (string level in l)
+		List<string> levelNames = LevelFileManager.Instance.GetLevelsInDirectory();
+		foreach (string level in levelNames)
 		{	
 			// Add each level to list
 			AddLevelElement(level);
