@@ -32,7 +32,7 @@ namespace Tests
         static Level.LevelObject Saved(string name, int index) => ((Level.LevelClass)BinarySaver.Load(LevelFile(name))).levelObjects[index];
 
         [Fact]
-        public void J8_TheEditorListAddsOpensAndDeletesOwnLevels()
+        public void TheEditorListAddsOpensAndDeletesOwnLevels()
         {
             string name = AddLevel();
             Assert.True(File.Exists(LevelFile(name)));
@@ -74,7 +74,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J18_PlacedObjectsAreSavedWithTheirSettingsUnderTheNameAndLocationGiven()
+        public void PlacedObjectsAreSavedWithTheirSettingsUnderTheNameAndLocationGiven()
         {
             string name = AddLevel();
             Do(Buttons + "AddStar OnSubmit");

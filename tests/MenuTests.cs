@@ -24,7 +24,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J4_ALockedLevelIsBoughtWithStarsThenPlayed_TooFewStarsTakeNothing()
+        public void ALockedLevelIsBoughtWithStarsThenPlayed_TooFewStarsTakeNothing()
         {
             PlayerPrefs.SetInt("played", 1);
             Do("MainCanvas/HomePanel/PlayButton OnSubmit");
@@ -59,7 +59,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J5_BuyABikeAndWheels_OwnedItemsWaitForSelect_TooFewStarsRefused_BackRestoresTheChoice()
+        public void BuyABikeAndWheels_OwnedItemsWaitForSelect_TooFewStarsRefused_BackRestoresTheChoice()
         {
             PlayerPrefs.SetInt("played", 1);
             PlayerPrefs.SetInt("Stars", 15);
@@ -122,7 +122,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J6_AddStarsPanelAndBuyButtonOpenAndClose_AFinishedVideoGivesThreeStars()
+        public void AddStarsPanelAndBuyButtonOpenAndClose_AFinishedVideoGivesThreeStars()
         {
             StarsScore stars = StarsScore.Instance;
             Do("MainCanvas/StarsScore/AddButton OnSubmit");
@@ -160,7 +160,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_SoundAndMusicOffAndLeftHandKeptAcrossARestart_TheNextRideIsLeftHanded()
+        public void SoundAndMusicOffAndLeftHandKeptAcrossARestart_TheNextRideIsLeftHanded()
         {
             Do("MainCanvas/HomePanel/SettingsButton OnSubmit");
             Do("MainCanvas/SettingsPanel/SfxButton OnSubmit");
@@ -180,7 +180,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J7_ResetWipesStarsBoughtItemsAndLevelLocks()
+        public void ResetWipesStarsBoughtItemsAndLevelLocks()
         {
             PlayerPrefs.SetInt("Stars", 7);
             PlayerPrefs.SetInt("Bike1Lock", 1);

@@ -70,7 +70,7 @@ namespace Tests
         static string Row(int row, string text) => Find(Rows + row + "/" + text).GetComponent<Text>().text;
 
         [Fact]
-        public void J9_NewTopAndSearchListTheSharedLevelsAPageAtATime()
+        public void NewTopAndSearchListTheSharedLevelsAPageAtATime()
         {
             var other = new OtherPlayer();
             string tag = Tag();
@@ -112,7 +112,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J9_DownloadStoresAndPlaysTheLevelWhichStaysUnderFavouriteAcrossRestarts()
+        public void DownloadStoresAndPlaysTheLevelWhichStaysUnderFavouriteAcrossRestarts()
         {
             var other = new OtherPlayer();
             string name = "Dune " + Tag();
@@ -140,7 +140,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J16_FinishingASharedLevelKeepsItsBestTimeAndRatingItSendsTheVote()
+        public void FinishingASharedLevelKeepsItsBestTimeAndRatingItSendsTheVote()
         {
             var other = new OtherPlayer();
             string name = "Ridge " + Tag();
@@ -196,7 +196,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J19_TheEditorUploadsTheLevelUnderItsNameAndItComesFirstInNew()
+        public void TheEditorUploadsTheLevelUnderItsNameAndItComesFirstInNew()
         {
             string name = "Up" + Tag();
             Do("MainCanvas/HomePanel/EditorButton OnSubmit");

@@ -6,7 +6,7 @@ namespace Tests
 {
     public class RideTests : GameTest
     {
-        const string Ctl = "InGameController ", Lo = "Level/LevelObjects/", Frame = " Bikes/Bike0/Frame", Rider = "Bikes/Bike0/Frame/Character/CharacterCollider",
+        const string Ctl = "InGameController ", LevelObjects = "Level/LevelObjects/", Frame = " Bikes/Bike0/Frame", Rider = "Bikes/Bike0/Frame/Character/CharacterCollider",
             Pause = "InGameCanvas/PausePanel/", PauseButton = "InGameCanvas/InGamePanel/PauseButton OnSubmit",
             RestartButton = "InGameCanvas/InGamePanel/ControlButtons/RightHanded/RestartButton", PressRestart = RestartButton + " OnSubmit";
 
@@ -54,7 +54,7 @@ namespace Tests
         static float TimedBoost(BikeMotor motor) => (float)typeof(BikeMotor).GetField("totalBoostTime", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(motor);
 
         [Fact]
-        public void J10_ControlsUnfreezeStartTheTimerDriveBrakeLeanAndBoost()
+        public void ControlsUnfreezeStartTheTimerDriveBrakeLeanAndBoost()
         {
             InGameController game = FirstPlay();
             BikeMotor motor = game.bikeMotor;
@@ -105,7 +105,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J11_TricksOnTheBicycleShowTheirMessagesAndAddTheirValueToBoost()
+        public void TricksOnTheBicycleShowTheirMessagesAndAddTheirValueToBoost()
         {
             PlayerPrefs.SetInt("CurrentBike", 3);
             InGameController game = FirstPlay();
@@ -136,12 +136,12 @@ namespace Tests
         }
 
         [Fact]
-        public void J12_ACheckpointKeepsTheStarsPickedBeforeItAndGoingBackBringsTheOthersBack()
+        public void ACheckpointKeepsTheStarsPickedBeforeItAndGoingBackBringsTheOthersBack()
         {
             InGameController game = FirstPlay();
             Do(Ctl + "Accelerate");
             Do(Ctl + "ButtonUp 0");
-            Do("touch " + Lo + "Star" + Frame);
+            Do("touch " + LevelObjects + "Star" + Frame);
             Assert.Equal("Stars 1/3", game.pickStarsText.text);
             GameObject particles = Find("StarsParticles(Clone)");
 
@@ -154,10 +154,10 @@ namespace Tests
             Assert.True(particles.GetComponent<ParticleSystem>().isPlaying);
 
             Assert.Equal(0, game.appliedStars);
-            Do("touch " + Lo + "Checkpoint" + Frame);
+            Do("touch " + LevelObjects + "Checkpoint" + Frame);
             Assert.Same(Obj("Checkpoint").transform, game.lastCheckpoint);
             Assert.Equal(1, game.appliedStars);
-            Do("touch " + Lo + "Star#2" + Frame);
+            Do("touch " + LevelObjects + "Star#2" + Frame);
             Assert.Equal(2, game.collectedStars);
 
             Do("hit " + Rider + " 10");
@@ -172,7 +172,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J13_AHardHitRagdollsAndBreaksBonesThenControlsMoveTheLimbsUntilRestart()
+        public void AHardHitRagdollsAndBreaksBonesThenControlsMoveTheLimbsUntilRestart()
         {
             InGameController game = FirstPlay();
             Animator limbs = game.characterPhysicController.animatorIK;
@@ -215,13 +215,13 @@ namespace Tests
         }
 
         [Fact]
-        public void J14_TheFinishAwardsEachNewlyMetObjectiveOnceAndADueInterstitialComesFirst()
+        public void TheFinishAwardsEachNewlyMetObjectiveOnceAndADueInterstitialComesFirst()
         {
             FirstPlay();
             // One star of three and a checkpoint return miss "collect stars" and "finish safely".
             Do(Ctl + "Accelerate");
-            Do("touch " + Lo + "Star" + Frame);
-            Do("touch " + Lo + "Checkpoint" + Frame);
+            Do("touch " + LevelObjects + "Star" + Frame);
+            Do("touch " + LevelObjects + "Checkpoint" + Frame);
             Do("hit " + Rider + " 10");
             Do(PressRestart);
             Do(Ctl + "Accelerate");
@@ -234,7 +234,7 @@ namespace Tests
             // A clean run with every star meets the other two; the first two give nothing again.
             Do(Pause + "Retry OnSubmit");
             Do(Ctl + "Accelerate");
-            for (int i = 1; i <= 3; i++) Do("touch " + Lo + "Star#" + i + Frame);
+            for (int i = 1; i <= 3; i++) Do("touch " + LevelObjects + "Star#" + i + Frame);
             Do("touch Finish" + Frame);
             Assert.Equal(4, Stars);
             Assert.Equal("\u2713 Collect 3 stars", Level.Instance.objectivesText[2].text);
@@ -254,7 +254,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J15_PauseContinueRetryNextFreeBoughtOrUnlockedByAVideoAndQuitToTheList()
+        public void PauseContinueRetryNextFreeBoughtOrUnlockedByAVideoAndQuitToTheList()
         {
             PlayerPrefs.SetInt("Stars", 3);
             InGameController game = Open("easy1-F");
@@ -319,7 +319,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_SkidmarksWindTurningStarsEffectsGoingBoxesBreakingAndComingBackFreezeConstraints()
+        public void SkidmarksWindTurningStarsEffectsGoingBoxesBreakingAndComingBackFreezeConstraints()
         {
             Open("easy2-D");
             GameObject box = Obj("Box");
@@ -331,19 +331,19 @@ namespace Tests
             Assert.NotEmpty(Find("Level/Desert/Ground/Skidmark").GetComponent<MeshFilter>().sharedMesh.vertices);
             Do(Ctl + "ButtonUp 1");
 
-            Do("touch " + Lo + "WindArea" + Frame);
+            Do("touch " + LevelObjects + "WindArea" + Frame);
             Wait(0.5f);
             Assert.InRange(Vector3.Dot(Find(Frame.Trim()).GetComponent<Rigidbody>().velocity, Obj("WindArea").transform.up), 4.5f, 5.5f);
             Assert.NotEqual(star, Obj("Star").transform.rotation);
 
-            Do("touch " + Lo + "Star" + Frame);
+            Do("touch " + LevelObjects + "Star" + Frame);
             GameObject particles = Find("StarsParticles(Clone)");
             Wait(1.2f);
             Assert.True(particles == null);
 
-            Do("hit " + Lo + "Box 5" + Frame);
+            Do("hit " + LevelObjects + "Box 5" + Frame);
             Assert.True(box.activeSelf);
-            Do("hit " + Lo + "Box 20" + Frame);
+            Do("hit " + LevelObjects + "Box 20" + Frame);
             Assert.False(box.activeSelf);
             Do(PauseButton);
             Do(Pause + "Retry OnSubmit");
@@ -359,7 +359,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J17_HingesFollowTheGravityToggleTimeBreakableGoesWhaleSplashesJumpOffAndSpikesKill()
+        public void HingesFollowTheGravityToggleTimeBreakableGoesWhaleSplashesJumpOffAndSpikesKill()
         {
             InGameController game = Open("easy3-A");
             foreach (var (name, z) in new[] { ("HingePlatform", 44), ("Wheel", 46), ("Box", 48) })
@@ -370,21 +370,21 @@ namespace Tests
             Assert.Equal(new Vector3(0, 1, 46), Obj("Wheel").GetComponent<HingeJoint>().connectedAnchor);
 
             GameObject box = Obj("Box");
-            Do("hit " + Lo + "Box 1" + Frame);
+            Do("hit " + LevelObjects + "Box 1" + Frame);
             Wait(0.8f);
             Assert.True(box.activeSelf);
             Wait(0.3f);
             Assert.False(box.activeSelf);
 
-            Do(Lo + "KillerWhale BigSplash");
-            Assert.True(Find(Lo + "KillerWhale/BigSplashParticles").GetComponent<ParticleSystem>().isPlaying);
+            Do(LevelObjects + "KillerWhale BigSplash");
+            Assert.True(Find(LevelObjects + "KillerWhale/BigSplashParticles").GetComponent<ParticleSystem>().isPlaying);
 
-            Do("touch " + Lo + "JumpOff" + Frame);
+            Do("touch " + LevelObjects + "JumpOff" + Frame);
             Assert.True(game.dead);
             Do(PressRestart);
             Assert.True(!game.dead && box.activeSelf);
             Do(Ctl + "Accelerate");
-            Do("hit " + Lo + "Spikes 1" + Frame);
+            Do("hit " + LevelObjects + "Spikes 1" + Frame);
             Assert.True(game.dead);
             Assert.Empty(Engine.Exceptions);
         }

@@ -41,7 +41,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J1_SceneZeroRegistersLogsInAndOpensTheMenu()
+        public void SceneZeroRegistersLogsInAndOpensTheMenu()
         {
             LevelFileManager files = LevelFileManager.Instance;
             Assert.True(files.dataRecieved.d.uid > 0);
@@ -63,7 +63,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J2_MenuScreensBackAndEscapeWalkTheStatesAndExitAsksFirst()
+        public void MenuScreensBackAndEscapeWalkTheStatesAndExitAsksFirst()
         {
             Do("MainCanvas/HomePanel/PlayButton OnSubmit");
             Do("MainCanvas/PlayPanel/LevelsButton OnSubmit");
@@ -87,7 +87,7 @@ namespace Tests
         }
 
         [Fact]
-        public void J3_FirstPlayLoadsEasyOneWithTheSavedOutfitAndTheLevelsObjects()
+        public void FirstPlayLoadsEasyOneWithTheSavedOutfitAndTheLevelsObjects()
         {
             PlayerPrefs.SetInt("CurrentBike", 2);
             PlayerPrefs.SetInt("2CurrentWheels", 1);
